@@ -1,0 +1,12 @@
+namespace FENROREX.Fiskalizator.Common.PrinterServer
+{
+    public enum ReaderType
+    {
+        Adobe,
+        Foxit,
+        /// <summary>
+        /// None means neither reader is chosen for printing documents.
+        /// </summary>
+        None
+    }
+}

@@ -1,6 +1,6 @@
 using System.Globalization;
 
-namespace EventLogger
+namespace AACE.Localization
 {
     public abstract class LanguageDictionary
     {

@@ -9,9 +9,9 @@ using System.Resources ;
 using System;
 using System.Threading;
 
-namespace EventLogger
+namespace AACE.Localization
 {
-    static class Loc
+    public static class Loc
     {
         private static LanguageDictionary NaturalTranslation;
         private static LanguageDictionary CurrentTranslation;
@@ -266,7 +266,7 @@ namespace EventLogger
                 Initialized = true;
             }
 
-        internal static void Localize(this object obj)
+        public static void Localize(this object obj)
         {
             // Before Initialize this does nothing, and only Control instances are translated.
             if (!Initialized) return;

@@ -1,8 +1,8 @@
 using System;
 
-namespace EventLogger
+namespace AACE.Localization
 {
-    static class LocExtensions
+    public static class LocExtensions
     {
         /// <summary>
         /// By default the string is treated as Polish source text and matched against dictionary
@@ -16,7 +16,7 @@ namespace EventLogger
                 return TranslateKey(str);
         }
 
-        internal static string TranslateKey(this string key)
+        public static string TranslateKey(this string key)
         {
             return Loc.Localize(key, key, true);
         }

@@ -24,7 +24,16 @@ namespace EventLogger
       ConnectionError,
       ConfigChanged,
       PrintRequest,
-      PrintRequestResult
+      PrintRequestResult,
+      Settings,
+      Default,
+      FSK_UNEXPECTED,
+      DRIVER_INIT,
+      USER,
+      OrdersDocumentsErrorFault,
+      OrdersDocumentsDocumentTypeError,
+      OrdersDocumentsMissingDocument,
+      OrdersDocumentsDownloadingError
     }
 
     /// <summary>
@@ -153,6 +162,33 @@ namespace EventLogger
           break;
         case PanelEventCodes.PrintRequestResult:
           result = ApplicationName + "_print_request_result";
+          break;
+        case PanelEventCodes.Settings:
+          result = ApplicationName + "_settings";
+          break;
+        case PanelEventCodes.Default:
+          result = ApplicationName + "_default";
+          break;
+        case PanelEventCodes.FSK_UNEXPECTED:
+          result = ApplicationName + "_fsk_unexpected";
+          break;
+        case PanelEventCodes.DRIVER_INIT:
+          result = ApplicationName + "_driver_init";
+          break;
+        case PanelEventCodes.USER:
+          result = ApplicationName + "_user";
+          break;
+        case PanelEventCodes.OrdersDocumentsErrorFault:
+          result = ApplicationName + "_orders_documents_error_fault";
+          break;
+        case PanelEventCodes.OrdersDocumentsDocumentTypeError:
+          result = ApplicationName + "_orders_documents_document_type_error";
+          break;
+        case PanelEventCodes.OrdersDocumentsMissingDocument:
+          result = ApplicationName + "_orders_documents_missing_document";
+          break;
+        case PanelEventCodes.OrdersDocumentsDownloadingError:
+          result = ApplicationName + "_orders_documents_downloading_error";
           break;
         default:
           result = ApplicationName + "_app_error";

@@ -1,0 +1,16 @@
+#!/usr/bin/env bash
+# Builds every project, runs all tests under Mono (WinForms under Xvfb) and ends with "N passed, N failed".
+set -euo pipefail
+cd "$(dirname "$0")"
+dotnet build FENROREX.Fiskalizator.slnx -nologo -v q -clp:ErrorsOnly
+run=$(mktemp -d)
+export MONO_IOMAP=all MONO_EVENTLOG_TYPE="local:$run/eventlog"
+runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+xvfb-run -a mono "$runner" tests/bin/Debug/net48/Tests.dll -parallel none -noshadow -xml "$run/result.xml" || true
+python3 - "$run/result.xml" <<'PY'
+import sys, xml.etree.ElementTree as ET
+a = ET.parse(sys.argv[1]).getroot().find('assembly')
+passed, failed = int(a.get('passed')), int(a.get('failed')) + int(a.get('errors') or 0)
+print(f"{passed} passed, {failed} failed")
+sys.exit(1 if failed or not passed else 0)
+PY

@@ -6,6 +6,8 @@ namespace FENROREX.Fiskalizator.Common
     public enum ApplicationBranch
     {
         FENROREX = 0,
-        CalroTix = 1
+        CalroTix = 1,
+        Printer = FENROREX,
+        WFirma = CalroTix
     }
 }

@@ -1,13 +1,10 @@
 using System;
-using AACE.Drukarkafiskalna;
 using AACE.Localization;
 using FENROREX.Fiskalizator.Common.Api.CourierDocuments;
 using FENROREX.Fiskalizator.Common.Service;
 using Newtonsoft.Json.Linq;
 using Order = FENROREX.Fiskalizator.Common.Order;
 using EventLogger;
-using Thermo;
-using AACE.Drukarkafiskalna.Thermo;
 using FENROREX.Fiskalizator.Common.Api;
 using AACE;
 

@@ -53,7 +53,7 @@ namespace FENROREX.Fiskalizator.Common
                 // The key is computed once before the retry loop, so every attempt sends the same
                 // key derived from one server-time reading.
                 request.authenticate.system_key = AACE.Session.GenerateKey(
-                    AACE.Session.HashPassword(Config.PanelPassword), AACE.Session.GetCurrentServerTime(Config.ShopName)
+                    AACE.Session.HashPassword(Config.PanelPassword), PanelHelper.GetCurrentServerTime(Config.ShopName)
                     );
 
                 // Up to six attempts with a 300 ms pause after each failure; the loop stops as

@@ -1,5 +1,3 @@
-using AACE.Translate;
-
 namespace FENROREX.Fiskalizator.Common
 {
     public class CurrentAppBranch

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-using AACE;
+using AACE.Encryption;
 
 namespace FENROREX.Fiskalizator.Common
 {

@@ -1,4 +1,3 @@
-using AACE.Core;
 using System;
 using System.Globalization;
 using System.Runtime.InteropServices;
@@ -6,12 +5,9 @@ using System.Text;
 using System.Text.RegularExpressions;
 using FENROREX.Fiskalizator.Common.FiscalPrinters;
 using FENROREX.Fiskalizator.Common.Service;
-using FENROREX.Fiskalizator.Common.Services;
 using ILogger = FENROREX.Fiskalizator.Common.FiscalPrinters.ILogger;
 using AACE.Localization;
 using AACE.Extensions;
-using AACE.Log;
-
 namespace FENROREX.Fiskalizator.Common
 {
 	/// <summary>

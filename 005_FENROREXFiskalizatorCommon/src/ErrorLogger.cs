@@ -1,9 +1,6 @@
 using System;
 using System.Linq;
-using AACE.Networking;
-using AACE.Base;
 using AACE.Localization;
-using FENROREX.Fiskalizator.Common.Print;
 using FENROREX.Fiskalizator.Common.Service;
 using EventLogger;
 

@@ -1,7 +1,6 @@
 using AACE.Localization;
 using FENROREX.Fiskalizator.Common.PrinterServer;
 using FENROREX.Fiskalizator.Common.Service;
-using FENROREX.Fiskalizator.Common.StatusChecker;
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using AACE;
 using System.Runtime.Serialization.Json;
-using FENROREX.Fiskalizator.Common.Service.HttpRequestParameters;
 using System.Web;
 
 namespace FENROREX.Fiskalizator.Common

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using AACE;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
-using FENROREX.Fiskalizator.Common.Service.HttpRequestParameters;
 using System.Web;
 
 namespace FENROREX.Fiskalizator.Common

@@ -35,8 +35,7 @@ namespace FENROREX.Fiskalizator.Common
         {
             if (loadDriver)
             {
-                Type dynType = Marshal.GetTypeFromCLSID(new Guid("8a608A90-7ECE-4E84-BAB8-9D42FB2A6D96"));
-                fiscalPrinter = (OICFiscalPrinterLib.OICFiscalPrinter)Activator.CreateInstance(dynType);
+                fiscalPrinter = new OICFiscalPrinterLib.OICFiscalPrinter();
             }
 
             DriverInfo = driverInfo;
@@ -589,7 +588,7 @@ namespace FENROREX.Fiskalizator.Common
             {
                 // An invoice needs both close and finalize to succeed; a failure in either step
                 // cancels it.
-                result = CheckOperation(fiscalPrinter.InvoiceFinalize());
+                result = CheckOperation(fiscalPrinter.InvoiceFinalize(0));
                 if (checkError())
                 {
                     fiscalPrinter.InvoiceCancel();

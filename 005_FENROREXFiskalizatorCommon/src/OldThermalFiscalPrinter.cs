@@ -113,6 +113,11 @@ namespace FENROREX.Fiskalizator.Common
 					LocExtensions.TranslateKey("WewnetrznyBladDrukarki") + result));
 		}
 
+		public override ErrorCode PrintInvoice(Invoice invoice)
+		{
+			throw new NotSupportedException();
+		}
+
 		public override ErrorCode PrintReceipt(Receipt receipt)
 		{
 			// The raw protocol separates command parameters with a carriage return.

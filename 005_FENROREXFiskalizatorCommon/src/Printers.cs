@@ -110,11 +110,11 @@ namespace FENROREX.Fiskalizator.Common
             {
                 throw new ArgumentNullException("printer");
             }
-            // Adding on a connection that is already in use replaces the old entry. The old entry
-            // is found by its FiscalPrinterPort.
+            // Adding on a connection that is already in use replaces the old entry on that
+            // connection.
             if (this.ContainsByConnetion(printer))
             {
-                this._printers.Remove(this._printers.First(p => p.FiscalPrinterPort == printer.FiscalPrinterPort));
+                this._printers.Remove(this._printers.First(p => p.Equals(printer)));
             }
             
             if (printer.NoID)
@@ -145,7 +145,7 @@ namespace FENROREX.Fiskalizator.Common
         {
             if (this.ContainsByConnetion(newSettings))
             {
-                this.Delete(this._printers.First(p => p.FiscalPrinterPort == newSettings.FiscalPrinterPort));
+                this.Delete(this._printers.First(p => p.Equals(newSettings)));
             }
             if (this.ContainsByID(newSettings))
             {

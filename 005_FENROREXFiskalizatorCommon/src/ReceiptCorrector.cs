@@ -1,6 +1,7 @@
 namespace FENROREX.Fiskalizator.Common
 {
     using System;
+    using AACE.Localization;
     using System.Linq;
     using FENROREX.Fiskalizator.Common.Service;
 

@@ -75,7 +75,7 @@ namespace FENROREX.Fiskalizator.Common
         /// Not serialised, so it is null after an item is read back from the contract and must be
         /// set again.
         /// </summary>
-        [IgnoreDataMember]
+        [IgnoreDataMember, XmlIgnore, JsonIgnore]
         public Receipt Parent { get; set; }
 
         public override string ToString()

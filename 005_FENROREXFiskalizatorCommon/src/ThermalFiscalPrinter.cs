@@ -136,6 +136,11 @@ namespace FENROREX.Fiskalizator.Common
 				LocExtensions.TranslateKey("WewnetrznyBladDrukarkiPodczasProbyWylogowaniaKasjera") + result));
 		}
 
+		public override ErrorCode PrintInvoice(Invoice invoice)
+		{
+			throw new NotSupportedException();
+		}
+
 		public override ErrorCode PrintReceipt(Receipt receipt)
 		{
 			var printRebatesIndividually = _settings.PrintRebates;

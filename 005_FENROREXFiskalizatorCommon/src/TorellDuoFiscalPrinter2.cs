@@ -82,6 +82,11 @@ namespace FENROREX.Fiskalizator.Common
         }
 
 
+        public override ErrorCode PrintInvoice(Invoice invoice)
+        {
+            throw new NotSupportedException();
+        }
+
         public override ErrorCode PrintReceipt(Receipt receipt)
         {
             string CR = '\r'.ToString();

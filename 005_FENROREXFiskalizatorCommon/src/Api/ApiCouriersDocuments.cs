@@ -33,7 +33,7 @@ namespace FENROREX.Fiskalizator.Common.Api
                 system_login = Config.PanelLogin,
                 system_key = Session.GenerateKey(
                     Session.HashPassword(Config.PanelPassword),
-                    Session.GetCurrentServerTime(Config.ShopName))
+                    PanelHelper.GetCurrentServerTime(Config.ShopName))
             };
         }
 

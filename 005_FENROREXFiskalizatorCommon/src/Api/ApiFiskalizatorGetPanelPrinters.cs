@@ -33,7 +33,7 @@ namespace FENROREX.Fiskalizator.Common.Api
                 request.authenticate.userLogin = Config.PanelLogin;
                 request.authenticate.authenticateKey = Session.GenerateKey(
                     Session.HashPassword(Config.PanelPassword),
-                    Session.GetCurrentServerTime(Config.ShopName)
+                    PanelHelper.GetCurrentServerTime(Config.ShopName)
                 );
                 request.@params = new paramsType();
                 request.@params.instanceAccessKey = Config.ValidationKey;

@@ -33,7 +33,7 @@ namespace FENROREX.Fiskalizator.Common.Api
                 var prm = new RequestType();
                 prm.authenticate = new authenticateType();
                 prm.authenticate.userLogin = Config.PanelLogin;
-                prm.authenticate.authenticateKey = Session.GenerateKey(Session.HashPassword(Config.PanelPassword), Session.GetCurrentServerTime(Config.ShopName));
+                prm.authenticate.authenticateKey = Session.GenerateKey(Session.HashPassword(Config.PanelPassword), PanelHelper.GetCurrentServerTime(Config.ShopName));
 
                 prm.@params = new paramsType();
                 prm.@params.cipherKey = encryptedKey;

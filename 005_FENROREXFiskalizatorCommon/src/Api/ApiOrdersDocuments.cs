@@ -144,7 +144,7 @@ namespace FENROREX.Fiskalizator.Common.Api
                 createDocumentsRequestType.authenticate.system_login = Config.PanelLogin;
                 // The key is built from the hashed password and the server's current time, so it
                 // is recomputed per call and not cached.
-                createDocumentsRequestType.authenticate.system_key = AACE.Session.GenerateKey(AACE.Session.HashPassword(Config.PanelPassword), AACE.Session.GetCurrentServerTime(Config.ShopName));
+                createDocumentsRequestType.authenticate.system_key = AACE.Session.GenerateKey(AACE.Session.HashPassword(Config.PanelPassword), PanelHelper.GetCurrentServerTime(Config.ShopName));
 
                 // One parameter entry per requested type, each for the same single order number,
                 // in the same order as DocumentsToPrint.

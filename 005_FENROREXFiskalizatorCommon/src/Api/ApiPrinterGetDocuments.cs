@@ -36,7 +36,7 @@ namespace FENROREX.Fiskalizator.Common.Api
                 request.authenticate.userLogin = Config.PanelLogin;
                 request.authenticate.authenticateKey = Session.GenerateKey(
                     Session.HashPassword(Config.PanelPassword),
-                    Session.GetCurrentServerTime(Config.ShopName)
+                    PanelHelper.GetCurrentServerTime(Config.ShopName)
                 );
                 request.@params = @params;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Timers;
-using AACE.Common.Extensions;
 using EventLogger;
 
 namespace FENROREX.Fiskalizator.Common.Backup

@@ -1,11 +1,9 @@
-using AACE.Common;
 using AACE.Localization;
 using AACE.WinForms;
 using System;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
-using AACE.Common.Extensions;
 using EventLogger;
 
 namespace FENROREX.Fiskalizator.Common.Backup

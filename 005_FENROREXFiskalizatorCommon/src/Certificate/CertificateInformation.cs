@@ -1,4 +1,3 @@
-using AACE.Common.Extensions;
 using AACE.Localization;
 using AACE.WinForms;
 using System;

@@ -86,7 +86,7 @@ namespace FENROREX.Fiskalizator.Common.Certificate
 
             // Expiry is measured against the panel's time, not the local clock, so a wrong PC
             // clock does not skip or force renewal.
-            var serverTime = FENROREX.Fiskalizator.Common.Api.PanelHelper.GetCurrentServerTime(Config.ShopName, true);
+            var serverTime = FENROREX.Fiskalizator.Common.PanelHelper.GetCurrentServerTime(Config.ShopName, true);
             var expireDays = (latestCert.NotAfter - serverTime).TotalDays;
 
             // Example: NotAfter 100 days after server time gives 100, no update; 89.5 days
@@ -161,7 +161,7 @@ namespace FENROREX.Fiskalizator.Common.Certificate
             if (CertificateExistsInWindowsStore(cert.Thumbprint))
                 return;
 
-            var serverTime = FENROREX.Fiskalizator.Common.Api.PanelHelper.GetCurrentServerTime(Config.ShopName, true);
+            var serverTime = FENROREX.Fiskalizator.Common.PanelHelper.GetCurrentServerTime(Config.ShopName, true);
 
             // Certificates already expired by server time are never stored.
             if (cert.NotAfter < serverTime)

@@ -84,28 +84,23 @@ namespace FENROREX.Fiskalizator.Common.Helpers
         {
             var sb = new StringBuilder();
             // Both rate sets are compared as their ToString output, so only differences that show
-            // in that text are logged. The old text is passed in the "new" slot here, so the
-            // logged pair comes out reversed.
-            sb.Append(CompareSetting(typeof (PrinterSettings).GetProperty("VatRates"), oldSettings.ToString(), newSettings.ToString()));
+            // in that text are logged.
+            sb.Append(CompareSetting(typeof (PrinterSettings).GetProperty("VatRates"), newSettings.ToString(), oldSettings.ToString()));
             if (!string.IsNullOrEmpty(sb.ToString()))
             {
                 Log.WriteToLog("ZmianaUstawienStawekVatDla".TranslateKey() + " " + modelName + Environment.NewLine + sb.ToString(), EventLogEntryType.Information, Log.PanelEventCodes.Settings);
             }
         }
 
-        /// <summary>
-        /// The old values go in the "new" slot of CompareSetting throughout this method, so the
-        /// logged "value (previous)" pairs appear swapped.
-        /// </summary>
         public void DocumentMain(DocumentPrinterSettings oldSettings, bool listenerOn, bool panelEnable, string printerPanelName, string printerName, string readerType, string readerPath)
         {
             var sb = new StringBuilder();
-            sb.Append(CompareSetting(typeof (DocumentPrinterSettings).GetProperty("ListenerOn"), oldSettings.ListenerOn, listenerOn));
-            sb.Append(CompareSetting(typeof (DocumentPrinterSettings).GetProperty("PanelEnable"), oldSettings.PanelEnable, panelEnable));
-            sb.Append(CompareSetting(typeof (DocumentPrinterSettings).GetProperty("PrinterPanelName"), oldSettings.PrinterPanelName, printerPanelName));
-            sb.Append(CompareSetting(typeof (DocumentPrinterSettings).GetProperty("PrinterName"), oldSettings.PrinterName, printerName));
-            sb.Append(CompareSetting(typeof (DocumentPrinterSettings).GetProperty("PDFReader"), oldSettings.PDFReader, readerType));
-            sb.Append(CompareSetting(typeof (DocumentPrinterSettings).GetProperty("PDFReaderPath"), oldSettings.PDFReaderPath, readerPath));
+            sb.Append(CompareSetting(typeof (DocumentPrinterSettings).GetProperty("ListenerOn"), listenerOn, oldSettings.ListenerOn));
+            sb.Append(CompareSetting(typeof (DocumentPrinterSettings).GetProperty("PanelEnable"), panelEnable, oldSettings.PanelEnable));
+            sb.Append(CompareSetting(typeof (DocumentPrinterSettings).GetProperty("PrinterPanelName"), printerPanelName, oldSettings.PrinterPanelName));
+            sb.Append(CompareSetting(typeof (DocumentPrinterSettings).GetProperty("PrinterName"), printerName, oldSettings.PrinterName));
+            sb.Append(CompareSetting(typeof (DocumentPrinterSettings).GetProperty("PDFReader"), readerType, oldSettings.PDFReader));
+            sb.Append(CompareSetting(typeof (DocumentPrinterSettings).GetProperty("PDFReaderPath"), readerPath, oldSettings.PDFReaderPath));
             if (!string.IsNullOrEmpty(sb.ToString()))
             {
                 Log.WriteToLog("ZmianaUstawienDrukarkiDoDokumentow".TranslateKey() + Environment.NewLine + sb.ToString(), EventLogEntryType.Information, Log.PanelEventCodes.Settings);

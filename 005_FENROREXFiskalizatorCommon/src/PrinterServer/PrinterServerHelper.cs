@@ -8,8 +8,6 @@ using System.Printing;
 using System.Windows.Forms;
 
 using AACE.Localization;
-using AACE.Logic;
-
 using FENROREX.Fiskalizator.Common.Service;
 using FENROREX.Fiskalizator.Common.FiscalPrinters;
 

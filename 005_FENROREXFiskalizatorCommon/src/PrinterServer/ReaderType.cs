@@ -7,6 +7,9 @@ namespace FENROREX.Fiskalizator.Common.PrinterServer
         /// <summary>
         /// None means neither reader is chosen for printing documents.
         /// </summary>
-        None
+        None,
+        ADOBE = Adobe,
+        FOXIT = Foxit,
+        AUTODETECT
     }
 }

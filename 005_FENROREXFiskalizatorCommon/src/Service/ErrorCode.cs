@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using System.Text;
-using AACE.Logic;
-
 namespace FENROREX.Fiskalizator.Common.Service
 {
     /// <summary>

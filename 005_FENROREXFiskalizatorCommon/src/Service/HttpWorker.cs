@@ -1209,7 +1209,7 @@ namespace FENROREX.Fiskalizator.Common.Service
                 }
                 else
                 {
-                    item = (new ReceiptItemBox("Produkt testowy " + new Random().Next(100000), 0.01m, 23, false, 1).GetReceiptItem());
+                    item = (new ReceiptItemBox("Produkt testowy " + new Random().Next(100000), 0.01m, 23, false, 1, false).GetReceiptItem());
                 }
 
                 List<ReceiptItem> items = new List<ReceiptItem>();
@@ -1221,7 +1221,7 @@ namespace FENROREX.Fiskalizator.Common.Service
                     {
                         isVatFree = true;
                     }
-                    if (printer.VatRates.GetSymbolByVat(ForcedVatRate, isVatFree, '\0') == "")
+                    if (string.IsNullOrEmpty(printer.VatRates.GetSymbolByVat(ForcedVatRate, isVatFree, '\0')))
                     {
                         LastError = ErrorLogger.AndLog(new ErrorCode(19, LocExtensions.TranslateKey("BladPodczasMapowaniaStawekVAT"), ""));
                         return null;
@@ -1317,7 +1317,7 @@ namespace FENROREX.Fiskalizator.Common.Service
                     {
                         isVatFree = true;
                     }
-                    if (printer.VatRates.GetSymbolByVat(ForcedVatRate, isVatFree, '\0') == "")
+                    if (string.IsNullOrEmpty(printer.VatRates.GetSymbolByVat(ForcedVatRate, isVatFree, '\0')))
                     {
                         LastError = ErrorLogger.AndLog(new ErrorCode(19, LocExtensions.TranslateKey("BladPodczasMapowaniaStawekVAT"), ""));
                         return null;

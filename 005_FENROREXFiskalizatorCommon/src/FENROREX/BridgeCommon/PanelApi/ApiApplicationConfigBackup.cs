@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using AACE;
-using AACE.Bericht;
-using AACE.Exceptions;
 using EventLogger;
 using FENROREX.Fiskalizator.Common;
 using FENROREX.Fiskalizator.Common.Api.Backup;
@@ -115,14 +113,14 @@ namespace FENROREX.BridgeCommon.PanelApi
 
         public static string GetDate()
         {
-            var serverTime = Session.GetCurrentServerTime(Config.ShopName);
+            var serverTime = PanelHelper.GetCurrentServerTime(Config.ShopName);
             // Example: "2024-03-05 14:07:09". This is a 24-hour clock with no zone.
             return string.Format("{0:yyyy-MM-dd HH:mm:ss}", serverTime);
         }
 
         public static string GetDateHash()
         {
-            var serverTime = Session.GetCurrentServerTime(Config.ShopName);
+            var serverTime = PanelHelper.GetCurrentServerTime(Config.ShopName);
             // The day only, e.g. "2024-03-05". It feeds the daily hash.
             return string.Format("{0:yyyy-MM-dd}", serverTime);
         }
@@ -145,7 +143,7 @@ namespace FENROREX.BridgeCommon.PanelApi
             aType.userLogin = Config.PanelLogin;
             // The key is derived from the password hash and the current server time, so a new one
             // is generated for each request.
-            aType.authenticateKey = Session.GenerateKey(Session.HashPassword(_panelPassword), Session.GetCurrentServerTime(_shopName));
+            aType.authenticateKey = Session.GenerateKey(Session.HashPassword(_panelPassword), PanelHelper.GetCurrentServerTime(_shopName));
             return aType;
         }
     }

@@ -89,10 +89,15 @@ namespace Tests
 
     public class EventLogTests
     {
+        public EventLogTests()
+        {
+            TestEnv.English();
+        }
+
         [Fact]
         public void EntriesAreWrittenWithTheirCodesAndALongMessageIsSplit()
         {
-            Log.LogName = "FiskalizatorTests" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Log.LogName = "E" + Guid.NewGuid().ToString("N").Substring(0, 11);
             Log.WriteError("printer failed", Log.PanelEventCodes.Settings);
             Log.WriteWarning("check the paper");
             Log.WriteInformation(new string('x', 70000));

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using System.Xml.Serialization;
@@ -124,7 +125,7 @@ namespace FENROREX.Fiskalizator.Common
             {
                 var root = new XElement("configuration", new XAttribute("ApplicationVersion", ApplicationVersion),
                     Values.Select(v => new XElement("add", new XAttribute("key", v.Key), new XAttribute("value", v.Value ?? ""))));
-                root.Save(ConfigFilePath);
+                Write(ConfigFilePath, new XDocument(root));
             }
         }
 
@@ -153,7 +154,18 @@ namespace FENROREX.Fiskalizator.Common
                     new XmlSerializer(typeof(List<T>)).Serialize(writer, list);
                 }
                 document.Root.SetAttributeValue("ApplicationVersion", ApplicationVersion);
-                document.Save(path);
+                Write(path, document);
+            }
+        }
+
+        /// <summary>
+        /// UTF-8 without a byte-order mark, as the restore check reads the files.
+        /// </summary>
+        private static void Write(string path, XDocument document)
+        {
+            using (var writer = new StreamWriter(path, false, new UTF8Encoding(false)))
+            {
+                document.Save(writer);
             }
         }
 

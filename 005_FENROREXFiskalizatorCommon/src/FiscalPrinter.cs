@@ -215,9 +215,9 @@ namespace FENROREX.Fiskalizator.Common
                 lineSplitChar = maxDataLineLength - 1;
             }
 
-            // The character at lineSplitChar, the separator or the cut point, is left out of both
-            // halves.
-            var splitLineTail = textLines[indexOfLineToSplit].Substring(lineSplitChar + 1);
+            // A separator at lineSplitChar is left out of both halves; at a forced cut the tail
+            // starts with that character.
+            var splitLineTail = textLines[indexOfLineToSplit].Substring(splitSucceeded ? lineSplitChar + 1 : lineSplitChar);
 
             textLines[indexOfLineToSplit] = textLines[indexOfLineToSplit].Substring(0, lineSplitChar);
             if (splitToNewLine)

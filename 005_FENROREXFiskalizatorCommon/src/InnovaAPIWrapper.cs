@@ -151,7 +151,6 @@ namespace FENROREX.Fiskalizator.Common
             if (!p.OpenPort(true)) return "ProblemPodczasKomunikacjiZDrukarka".TranslateKey();
             else if (p.DLEread() < 0) return "BladKomunikacjiZDrukarkaDLE1".TranslateKey();
 
-            Console.ReadLine();
             bool DLE = true;
             if (Beep) p.BEL();
             else DLE = p.DLE;

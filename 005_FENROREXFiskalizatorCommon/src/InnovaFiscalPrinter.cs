@@ -191,6 +191,7 @@ namespace FENROREX.Fiskalizator.Common
             }
 
             ErrorCode ecode = ErrorCode.From(error, 837, "WystapilProblemZOtwarciemSzuflady".TranslateKey());
+            ecode.Success = false;
             return ErrorLogger.AndLog(ecode, openDrawerResult);
         }
 

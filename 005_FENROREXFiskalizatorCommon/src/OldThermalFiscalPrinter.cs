@@ -259,9 +259,9 @@ namespace FENROREX.Fiskalizator.Common
 			}
 
 			printer.THLClosePort();
-			// Failures in this tail are only turned into text in response; the caller still
-			// receives ErrorCode.None.
-			return ErrorCode.None;
+			return result == 0
+				? ErrorCode.None
+				: ErrorLogger.AndLog(OldThermalErrorCode(753, LocExtensions.TranslateKey("ProblemZWydrukiem") + response), result);
 		}
 
 		public override ErrorCode TestFiscalPrinterConnection()

@@ -35,7 +35,7 @@ namespace AxTHERMALLIBLib
 
         public int THLSendBel()
         {
-            Journal.Write(Driver, "test");
+            Journal.Write(Driver, "bell");
             return Result("THLSendBel");
         }
 

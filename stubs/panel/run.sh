@@ -28,6 +28,9 @@ case "${1:-}" in
 start)
   mkdir -p "$dir"
   stop
+  if python3 -c "import socket; socket.create_connection(('127.0.0.1', $port), 1)" 2> /dev/null; then
+    echo "port $port is already in use" >&2; exit 1
+  fi
   cd "$dir"
   openssl req -x509 -newkey rsa:2048 -nodes -keyout ca.key -out ca.pem -days 30 -subj "/CN=$cn $(date +%s%N)" 2> /dev/null
   openssl req -newkey rsa:2048 -nodes -keyout server.key -out server.csr -subj "/CN=shop.test" 2> /dev/null

@@ -44,7 +44,7 @@ namespace FENROREX.Fiskalizator.Common.FiscalPrinters.Posnet
 
                 SendRequest("trfvhdrexp", "zs," + invoice.Receipt.SystemNumber); //numer zamowienia
                 // The comment is split into lines of 40 characters, up to 200 in total.
-                SendRequest("trfvcomment", "nc," + string.Join("\r", SplitDataLines(invoice.Comment, 40, 200).ToArray())); //komentarz
+                SendRequest("trfvcomment", "nc," + string.Join("\r", SplitDataLines(invoice.Comment ?? "", 40, 200).ToArray())); //komentarz
 
 
                 foreach (ReceiptItem item in invoice.Receipt.Items)
@@ -181,7 +181,7 @@ namespace FENROREX.Fiskalizator.Common.FiscalPrinters.Posnet
                 SendFreeLineFiscalInvoice(out lineError, "NumerZamowieniaSprzedazy".TranslateKey() + ": " + invoice.Receipt.SystemNumber, 2);
                 SendFreeLineFiscalInvoice(out lineError, string.Empty, 2);
 
-                SplitDataLines(invoice.Comment, 40, 200).ForEach(line => {
+                SplitDataLines(invoice.Comment ?? "", 40, 200).ForEach(line => {
                     ErrorCode tempError;
                     SendFreeLineFiscalInvoice(out tempError, line, 2); });
 
@@ -434,11 +434,11 @@ namespace FENROREX.Fiskalizator.Common.FiscalPrinters.Posnet
 
             String vatId = _settings.GetVatSymbolNewPosnet(item, ForcedVatSymbol);
             
-            // Only a "-oo" found after the first character counts, and the cut always drops the
-            // last two characters of the name, wherever the match sits.
+            // Only a "-oo" found after the first character counts; the marker and what follows it
+            // are dropped.
             if (productName.IndexOf("-oo") > 0) // removing -oo from product name
             {
-                productName = productName.Substring(0, productName.Length - 2);
+                productName = productName.Substring(0, productName.IndexOf("-oo")).TrimEnd();
             }
 
             // With no mapped VAT symbol the line is refused before anything is sent, so a bad rate

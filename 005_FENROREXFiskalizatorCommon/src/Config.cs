@@ -101,7 +101,8 @@ namespace FENROREX.Fiskalizator.Common
         #region Load and save
 
         /// <summary>
-        /// Reads the three files; what is missing starts empty. Makes the access key on first run.
+        /// Reads the three files; what is missing starts empty and is written. Makes the access key
+        /// on first run.
         /// </summary>
         public static void Load()
         {
@@ -117,6 +118,10 @@ namespace FENROREX.Fiskalizator.Common
             }
             if (string.IsNullOrEmpty(ValidationKey))
                 ValidationKey = Guid.NewGuid().ToString("N");
+            if (!File.Exists(PrintersConfigFilePath))
+                SavePrintersSettings();
+            if (!File.Exists(DocumentPrintersConfigPath))
+                DocumentPrintersSettings = documentPrinters;
         }
 
         public static void SaveProgramConfig()

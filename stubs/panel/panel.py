@@ -182,7 +182,9 @@ def create_documents(request):
     sections = {}
     for param in params:
         sn = param.get("order_sn")
-        sn = str(sn[0] if isinstance(sn, list) else sn)
+        while isinstance(sn, (list, dict)):  # an array of one number, as an array or as its one item
+            sn = sn[0] if isinstance(sn, list) else next(iter(sn.values()))
+        sn = str(sn)
         kind = param.get("document_type")
         order = orders.get(sn)
         section = {"vat_invoice": "invoices", "sales_confirmation": "sales_confirmation"}.get(kind, "fiscal_receipts")
@@ -246,7 +248,8 @@ def insert_configuration_backup(request):
     configs = params.get("configs") or []
     for config in configs if isinstance(configs, list) else [configs]:
         raw = base64.b64decode(base64.b64decode(config["configFile"]))
-        with open(os.path.join(data_dir("backups", device, config["configType"]), "latest"), "wb") as f:
+        kind = config.get("configType") or config.get("configType1")  # literal clients send the member's own name
+        with open(os.path.join(data_dir("backups", device, kind), "latest"), "wb") as f:
             f.write(raw)
     return {"errors": errors()}
 
@@ -378,6 +381,10 @@ class Handler(http.server.BaseHTTPRequestHandler):
             answer = handler(request if isinstance(request, dict) else {})
             self.send(200, envelope(namespace, operation, part, answer))
         except Exception as error:  # answered as a SOAP fault, as the panel does
+            if os.environ.get("PANEL_VERBOSE"):
+                import traceback
+                traceback.print_exc()
+                print(body.decode("utf-8", "replace"))
             fault = '<SOAP-ENV:Envelope xmlns:SOAP-ENV="%s"><SOAP-ENV:Body><SOAP-ENV:Fault><faultcode>SOAP-ENV:Server</faultcode><faultstring>%s</faultstring></SOAP-ENV:Fault></SOAP-ENV:Body></SOAP-ENV:Envelope>' % (ENV, type(error).__name__ + ": " + str(error).replace("<", " "))
             self.send(500, fault.encode())
 

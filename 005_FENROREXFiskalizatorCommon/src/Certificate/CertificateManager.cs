@@ -367,8 +367,7 @@ namespace FENROREX.Fiskalizator.Common.Certificate
         private X509Certificate2 LoadCertificate(byte[] data, string pass)
         {
             // Throws when the passphrase does not match the PFX data.
-            X509Certificate2 cert = new X509Certificate2();
-            cert.Import(data, pass, GetCertificateFlags());
+            X509Certificate2 cert = new X509Certificate2(data, pass, GetCertificateFlags());
 
             return cert;
         }

@@ -59,7 +59,7 @@ namespace FENROREX.Fiskalizator
         /// Starts as SystemNumer to match rbSystemNumer being checked by default. Only the radio
         /// buttons change it, so while panel5 stays hidden this default is what Save writes.
         /// </summary>
-        private SystemNumberType systemNumber = SystemNumberType.SystemNumer;
+        private SystemNumberType systemNumber = SystemNumberType.SystemNumber;
 
         public AdvancedPrinterSettingsForm(PrinterSettings editedPrinter)
         {
@@ -88,8 +88,8 @@ namespace FENROREX.Fiskalizator
                 // Setting Checked raises CheckedChanged, which updates systemNumber. rbSystemNumer
                 // is already checked by default, so that branch fires nothing and relies on the
                 // field's default.
-                if (this._editedPrinter.PrintSystemNumber == SystemNumberType.Barcode) rbBarcode.Checked = true;
-                else if (this._editedPrinter.PrintSystemNumber == SystemNumberType.QR) rbQr.Checked = true;
+                if (this._editedPrinter.PrintSystemNumber == SystemNumberType.BarCode) rbBarcode.Checked = true;
+                else if (this._editedPrinter.PrintSystemNumber == SystemNumberType.QrCode) rbQr.Checked = true;
                 else rbSystemNumer.Checked = true;
             }
             else
@@ -198,7 +198,7 @@ namespace FENROREX.Fiskalizator
             yield return OnDeliveryPayment.Create(PaymentType.Transfer, "przelew".TranslateKey());
             if (supportsCustomNames)
             {
-                yield return OnDeliveryPayment.Create(PaymentType.CustomPayment, "innaZaPobraniem".TranslateKey());
+                yield return OnDeliveryPayment.Create(PaymentType.Other, "innaZaPobraniem".TranslateKey());
             }
         }
 
@@ -221,9 +221,9 @@ namespace FENROREX.Fiskalizator
         /// </summary>
         private void rbSystemNumer_CheckedChanged(object sender, EventArgs e)
         {
-            if (this.rbSystemNumer.Checked) this.systemNumber = SystemNumberType.SystemNumer;
-            if (this.rbBarcode.Checked) this.systemNumber = SystemNumberType.Barcode;
-            if (this.rbQr.Checked) this.systemNumber = SystemNumberType.QR;
+            if (this.rbSystemNumer.Checked) this.systemNumber = SystemNumberType.SystemNumber;
+            if (this.rbBarcode.Checked) this.systemNumber = SystemNumberType.BarCode;
+            if (this.rbQr.Checked) this.systemNumber = SystemNumberType.QrCode;
         }
 
         private void AdvancedPrinterSettingsForm_Load(object sender, EventArgs e)

@@ -20,6 +20,11 @@ namespace FENROREX.Fiskalizator
             get { return Config.AppBranch == ApplicationBranch.CalroTix; }
         }
 
+        public static bool IsWfirma
+        {
+            get { return IsCalrotix; }
+        }
+
         /// <summary>
         /// Czy to jest aplikacja drukarka?
         /// </summary>

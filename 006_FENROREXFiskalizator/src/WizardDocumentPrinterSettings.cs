@@ -4,12 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using FENROREX.Fiskalizator.Common;
 using FENROREX.Fiskalizator.Common.PrinterServer;
-using FENROREX.Fiskalizator.Logger.Models;
-using FENROREX.Fiskalizator.Logger;
 using AACE.Localization;
-using FENROREX.Fiskalizator.Printer.Models;
-using AACE.Validation;
-using FENROREX.Fiskalizator.Printer.Properties;
 using MessageBox = System.Windows.Forms.MessageBox;
 using System.Drawing.Printing;
 

@@ -399,7 +399,16 @@ namespace FENROREX.Fiskalizator.Common
             result.CanPrintInvoice = false;
             result.CanPrintReceipt = true;
             result.MaxBuyerDataLineNumber = DefaultMaxBuyerDataLineNumber;
-            result.Currency = Currencies.PlnType?.id;
+            // The shop's zloty when the panel can be asked, PLN when it cannot (no shop set yet,
+            // offline), so a printer can be added either way.
+            try
+            {
+                result.Currency = Currencies.PlnType?.id;
+            }
+            catch (Exception)
+            {
+                result.Currency = Currencies.PLN;
+            }
             result.NoVat = false;
             result.PanelEnable = true;
             result.DefaultVat = "0";

@@ -1,16 +1,17 @@
 #!/usr/bin/env bash
-# Builds every project and the native device stand-ins, starts the shop-panel stand-in, runs all
+# Builds every project and the native device stand-ins, starts the shop-panel and PDF-reader stand-ins, runs all
 # tests under Mono (WinForms under Xvfb) and ends with "N passed, N failed". Needs root (the
-# panel stand-in's CA and hosts lines, undone on exit).
+# panel stand-in's CA and hosts lines, the reader's registry entries, undone on exit).
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build FENROREX.Fiskalizator.slnx -nologo -v q -clp:ErrorsOnly
 stubs/natives.sh
 run=$(mktemp -d)
 export PANEL_DIR="$run/panel"
-trap 'stubs/panel/run.sh stop' EXIT
+trap 'stubs/panel/run.sh stop; stubs/pdfreader/run.sh uninstall' EXIT
 stubs/panel/run.sh start
-export MONO_IOMAP=all MONO_EVENTLOG_TYPE="local:$run/eventlog" LD_LIBRARY_PATH="$PWD/stubs/bin${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
+stubs/pdfreader/run.sh install
+export PDFREADER_OUTPUT="$run/printouts" MONO_IOMAP=all MONO_EVENTLOG_TYPE="local:$run/eventlog" LD_LIBRARY_PATH="$PWD/stubs/bin${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 xvfb-run -a mono "$runner" tests/bin/Debug/net48/Tests.dll -parallel none -noshadow -xml "$run/result.xml" || true
 python3 - "$run/result.xml" <<'PY'

@@ -132,6 +132,10 @@ namespace FENROREX.Fiskalizator.Common
                     return AACE.Localization.LocExtensions.TranslateKey("FakturaVat");
                 case Order.DocumentType.SalesConfirmation:
                     return AACE.Localization.LocExtensions.TranslateKey("PotwierdzenieSprzedazy");
+                case Order.DocumentType.FiscalReceipt:
+                    return AACE.Localization.LocExtensions.TranslateKey("ParagonFiskalny");
+                case Order.DocumentType.Courier:
+                    return AACE.Localization.LocExtensions.TranslateKey("EtykietaKuriera");
             }
 
             return "n.a";

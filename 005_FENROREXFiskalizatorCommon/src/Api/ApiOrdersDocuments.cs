@@ -43,6 +43,7 @@ namespace FENROREX.Fiskalizator.Common.Api
                 {
                     String data = null;
                     bool isNoWaitingTimeDocumentErrorApi = false;
+                    bool errorReported = false;
 
                     // Either lookup may yield null (no section for the type, or an empty data
                     // array), which falls to the generic error below.
@@ -70,6 +71,7 @@ namespace FENROREX.Fiskalizator.Common.Api
                         {
                             orderDocumentResult.Add(new GetOrderDocumentsResult(new ErrorCode(docData.error.faultCode, docData.error.faultString, ""), type));
                             EventLogger.Log.WriteError("{0} ({1})".SafeFormat(docData.error.faultString, docData.error.faultCode), EventLogger.Log.PanelEventCodes.OrdersDocumentsDocumentTypeError);
+                            errorReported = true;
                         }
                         else
                         {
@@ -89,13 +91,16 @@ namespace FENROREX.Fiskalizator.Common.Api
                     {
                         orderDocumentResult.Add(addError(type));
                         EventLogger.Log.WriteError(LocExtensions.TranslateKey(GetErrorForDocumentType(type)), EventLogger.Log.PanelEventCodes.OrdersDocumentsDocumentTypeError);
+                        errorReported = true;
                     }
 
-                    // Data is still empty after a reported error, so a failed type can get two
-                    // result entries: the specific error and then the generic one.
+                    // A type whose error was reported above gets no second, generic entry.
                     if (String.IsNullOrEmpty(data))
                     {
-                        if (isNoWaitingTimeDocumentErrorApi)
+                        if (errorReported)
+                        {
+                        }
+                        else if (isNoWaitingTimeDocumentErrorApi)
                         {
                             orderDocumentResult.Add(new GetOrderDocumentsResult(new ErrorCode(docData.error.faultCode, docData.error.faultString, ""), type));
                         }

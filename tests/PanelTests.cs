@@ -83,9 +83,16 @@ namespace Tests
             var request = new printerGetDocumentsParamsType { printerAccessKey = Config.ValidationKey, itemType = "order", itemId = 17 };
 
             Assert.Equal(1284, ApiPrinterGetDocuments.GetDocuments(request).errors.faultCode);
-            var result = new HttpWorker(null).PrintDocumentsFromItem("{\"printerAccessKey\":\"" + Config.ValidationKey + "\",\"itemType\":\"order\",\"itemId\":17}");
-
-            Assert.True(result.Success);
+            FENROREX.Fiskalizator.Services.Start();
+            try
+            {
+                string item = "{\"printerAccessKey\":\"" + Config.ValidationKey + "\",\"itemType\":\"order\",\"itemId\":17}";
+                Assert.Equal(0, AppTests.Post(printer.HTTPServicePort.Value, "PrintDocumentsFromItem", Config.ValidationKey, item));
+            }
+            finally
+            {
+                FENROREX.Fiskalizator.Services.Stop();
+            }
             Assert.Contains("novitus\ttest\tport=COM1", TestEnv.Read(journal));
         }
 
@@ -132,8 +139,15 @@ namespace Tests
             Assert.False(Config.LicenceStatus);
 
             var printer = SettingsTests.SaveFiscalPrinter(SettingsTests.FiscalPrinter("Novitus", "Delio", "COM1"));
-            var receipt = Receipt.FromJson(ReceiptTests.Json, out _);
-            Assert.Equal(200, new HttpWorker(null).PrintReceipt(printer, receipt).Code);
+            FENROREX.Fiskalizator.Services.Start();
+            try
+            {
+                Assert.Equal(200, AppTests.Post(printer.HTTPServicePort.Value, "PrintReceipt", Config.ValidationKey, ReceiptTests.Json));
+            }
+            finally
+            {
+                FENROREX.Fiskalizator.Services.Stop();
+            }
         }
 
         [Fact]

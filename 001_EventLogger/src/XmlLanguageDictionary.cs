@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
 using System.Text;
 using System.Xml.Linq;
 
@@ -40,15 +39,8 @@ namespace AACE.Localization
         /// </summary>
         protected override void OnLoad()
         {
-            if (Loc.VerifyMd5)
-            {
-                using (var hash = MD5.Create())
-                {
-                    string actual = string.Concat(hash.ComputeHash(Encoding.UTF8.GetBytes(xml)).Select(b => b.ToString("x2")));
-                    if (actual != md5)
-                        throw new InvalidDataException("Language pack checksum mismatch");
-                }
-            }
+            if (Loc.VerifyMd5 && AACE.Encryption.MD5.Get(xml) != md5)
+                throw new InvalidDataException("Language pack checksum mismatch");
 
             XElement root = XDocument.Parse(xml).Root;
             cultureName = (string)root.Attribute("culture");

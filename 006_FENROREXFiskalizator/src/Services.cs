@@ -67,21 +67,12 @@ namespace FENROREX.Fiskalizator
         }
 
         /// <summary>
-        /// SOAP over HTTP, with quotas large enough for PDFs in the body.
+        /// SOAP over plain HTTP, with the panel binding's quotas, large enough for PDFs in the body.
         /// </summary>
         public static BasicHttpBinding Binding()
         {
-            var binding = new BasicHttpBinding
-            {
-                MaxBufferPoolSize = int.MaxValue,
-                MaxBufferSize = int.MaxValue,
-                MaxReceivedMessageSize = int.MaxValue
-            };
-            binding.ReaderQuotas.MaxArrayLength = int.MaxValue;
-            binding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
-            binding.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
-            binding.ReaderQuotas.MaxDepth = int.MaxValue;
-            binding.ReaderQuotas.MaxNameTableCharCount = int.MaxValue;
+            var binding = new AACE.Session.HttpsBinding();
+            binding.Security.Mode = BasicHttpSecurityMode.None;
             return binding;
         }
 

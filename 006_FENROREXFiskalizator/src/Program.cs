@@ -27,6 +27,8 @@ namespace FENROREX.Fiskalizator
                 if (!firstInstance)
                     return;
 
+                // Under Mono a synchronous panel call on the UI thread can wait on this context until its timeout.
+                WindowsFormsSynchronizationContext.AutoInstall = false;
                 Application.EnableVisualStyles();
                 Application.SetCompatibleTextRenderingDefault(false);
                 Log.LogName = ApplicationType.AppName;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
-using System.Threading;
 using EventLogger;
 using FENROREX.Fiskalizator.Common;
 using FENROREX.Fiskalizator.Common.Service;
@@ -31,22 +30,12 @@ namespace FENROREX.Fiskalizator
             var documentPorts = Config.DocumentPrintersSettings.GetActivePorts().ToList();
             if (Config.PortPrinter > 0)
                 documentPorts.Add(Config.PortPrinter);
-            // Opened without the window's synchronization context, so calls are not queued on the UI thread.
-            var context = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(null);
-            try
+            foreach (int port in documentPorts.Distinct())
             {
-                foreach (int port in documentPorts.Distinct())
-                {
-                    var host = new ServiceHost(service, new Uri(string.Format("http://{0}:{1}/", Config.HTTPServiceIP, port)));
-                    host.AddServiceEndpoint(typeof(IFiskalizatorService), Binding(), "");
-                    if (Run(host.Open))
-                        hosts.Add(host);
-                }
-            }
-            finally
-            {
-                SynchronizationContext.SetSynchronizationContext(context);
+                var host = new ServiceHost(service, new Uri(string.Format("http://{0}:{1}/", Config.HTTPServiceIP, port)));
+                host.AddServiceEndpoint(typeof(IFiskalizatorService), Binding(), "");
+                if (Run(host.Open))
+                    hosts.Add(host);
             }
         }
 

@@ -14,6 +14,7 @@ namespace Tests
     public class FiscalPrinterDriverTests
     {
         private static readonly string Company = new string('X', 45);
+        private static readonly string PaidInCash = ReceiptTests.Json.Replace("\"PaymentForm\":\"2\"", "\"PaymentForm\":\"1\"");
 
         public FiscalPrinterDriverTests()
         {
@@ -34,7 +35,7 @@ namespace Tests
 
         private static Receipt Receipt()
         {
-            var receipt = FENROREX.Fiskalizator.Common.Receipt.FromJson(ReceiptTests.Json, out _);
+            var receipt = FENROREX.Fiskalizator.Common.Receipt.FromJson(PaidInCash, out _);
             receipt.ResetPaymentType();
             return receipt;
         }
@@ -47,13 +48,13 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("Novitus", "Delio", "line\tname=Kubek\t.*vat=A\tprice=12.00\tvalue=24.00\tdiscount=4.00 ;; line\tname=Herbata\t.*vat=B ;; nip\tvalue=5260001246 ;; payment\tcode=1\t.*amount=25.50 ;; sysnum\tvalue=ZAM-17 ;; close\ttotal=25.50 ;; test ;; drawer")]
-        [InlineData("Elzab", "Mera", "line\tname=Kubek\t.*vat=A\tprice=12.00\tvalue=24.00\nelzab\tdiscount\tamount=4.00 ;; line\tname=Herbata\t.*vat=B ;; nip\tvalue=5260001246 ;; sysnum\tvalue=ZAM-17 ;; payment\tcode=1\t.*amount=25.50 ;; close ;; test ;; drawer")]
-        [InlineData("Posnet", "Temo", "ftrcfg\tsn=ZAM-17 ;; trnipset\tni=5260001246 ;; trline\tna=Kubek\til=2\tvt=0\tpr=1200\trn\trw=400 ;; trline\tna=Herbata\til=1\tvt=1\tpr=550 ;; trpayment\tty=2\tre=0\twa=2550 ;; trend\tto=2550 ;; opendrwr")]
-        [InlineData("Posnet", "HD E", "ftrcfg\tsn=ZAM-17 ;; trnipset\tni=5260001246 ;; trline\tna=Kubek\til=2\tvt=0 ;; trline\tna=Herbata\til=1\tvt=1 ;; trpayment\tty=2 ;; trend\tto=2550 ;; opendrwr")]
-        [InlineData("Posnet", "Thermal", "line\tname=Kubek\t.*vat=A\tprice=12.00\tvalue=24.00\tdiscount=4.00 ;; line\tname=Herbata\t.*vat=B ;; payment\tcode=1\t.*amount=25.50 ;; sysnum\tvalue=#ZAM-17 ;; close\ttotal=25.50 ;; bell")]
-        [InlineData("Posnet", "Thermal HS", "open\tdocument=receipt\theader=ZAM-17 ;; line\tname=Kubek\tqty=2\tvat=A\tprice=10.00\tvalue=20.00 ;; line\tname=Herbata\tqty=1\tvat=B ;; close\ttotal=25.50 ;; payment\tcode=1\t.*amount=25.50 ;; bell")]
-        [InlineData("Innova", "Profit", "line\tname=Kubek\tqty=2\tvat=A\tprice=12\tdiscount=4 ;; line\tname=Herbata\tqty=1\tvat=B ;; payment\tcode=1\t.*amount=25.5 ;; sysnum\tvalue=ZAM-17 ;; close\ttotal=25.5 ;; test ;; drawer")]
+        [InlineData("Novitus", "Delio", "line\tname=Kubek\t.*vat=A\tprice=12.00\tvalue=24.00\tdiscount=4.00 ;; line\tname=Herbata\t.*vat=B ;; nip\tvalue=5260001246 ;; payment\tcode=0\t.*amount=25.50 ;; sysnum\tvalue=ZAM-17 ;; close\ttotal=25.50 ;; test ;; drawer")]
+        [InlineData("Elzab", "Mera", "line\tname=Kubek\t.*vat=A\tprice=12.00\tvalue=24.00\nelzab\tdiscount\tamount=4.00 ;; line\tname=Herbata\t.*vat=B ;; nip\tvalue=5260001246 ;; sysnum\tvalue=ZAM-17 ;; payment\tcode=1\tname=Cash\tamount=25.50 ;; close ;; test ;; drawer")]
+        [InlineData("Posnet", "Temo", "ftrcfg\tsn=ZAM-17 ;; trnipset\tni=5260001246 ;; trline\tna=Kubek\til=2\tvt=0\tpr=1200\trn\trw=400 ;; trline\tna=Herbata\til=1\tvt=1\tpr=550 ;; trpayment\tty=0\tre=0\twa=2550 ;; trend\tto=2550 ;; opendrwr")]
+        [InlineData("Posnet", "HD E", "ftrcfg\tsn=ZAM-17 ;; trnipset\tni=5260001246 ;; trline\tna=Kubek\til=2\tvt=0 ;; trline\tna=Herbata\til=1\tvt=1 ;; trpayment\tty=0 ;; trend\tto=2550 ;; opendrwr")]
+        [InlineData("Posnet", "Thermal", "line\tname=Kubek\t.*vat=A\tprice=12.00\tvalue=24.00\tdiscount=4.00 ;; line\tname=Herbata\t.*vat=B ;; payment\tcode=4\t.*amount=25.50 ;; sysnum\tvalue=#ZAM-17 ;; close\ttotal=25.50 ;; bell")]
+        [InlineData("Posnet", "Thermal HS", "open\tdocument=receipt\theader=ZAM-17 ;; line\tname=Kubek\tqty=2\tvat=A\tprice=10.00\tvalue=20.00 ;; line\tname=Herbata\tqty=1\tvat=B ;; close\ttotal=25.50 ;; payment\tcode=4\t.*amount=25.50 ;; bell")]
+        [InlineData("Innova", "Profit", "line\tname=Kubek\tqty=2\tvat=A\tprice=12\tdiscount=4 ;; line\tname=Herbata\tqty=1\tvat=B ;; payment\tcode=0\t.*amount=25.5 ;; sysnum\tvalue=ZAM-17 ;; close\ttotal=25.5 ;; test ;; drawer")]
         public void AReceiptReachesTheDeviceAndTheConnectionAndDrawerWork(string producer, string model, string expected)
         {
             string journal = TestEnv.Journal();
@@ -69,7 +70,7 @@ namespace Tests
         [Theory]
         [InlineData("Novitus", "Delio", "open\tdocument=invoice\tnumber=FV/1\tcopies=0\tbuyer=X{45}\\|X{39}\\|X{6}\t ;; line\tname=Kubek\t.*vat=A ;; nip\tvalue=5260001246 ;; close\ttotal=25.5")]
         [InlineData("Elzab", "Mera", "open\tdocument=invoice\tnumber=FV/1\tcopies=1\tbuyer=X{39}\\|X{6}\\| ;; line\tname=Herbata\t.*vat=B ;; close")]
-        [InlineData("Posnet", "Temo", "trfvinit\tnb=FV/1\tni=NIP:5260001246\tna=X{39}\\|X{6}\t ;; trline\tna=Kubek ;; trend")]
+        [InlineData("Posnet", "Temo", "trfvinit\tnb=FV/1\tni=NIP:5260001246\tna=X{39}\\|X{6}\tpt=Cash\t ;; trline\tna=Kubek ;; trend")]
         [InlineData("Posnet", "HD E", "trfvbuyer\tna=X{39}\\|X{6}\tni=5260001246 ;; trfvnumber\tnb=FV/1 ;; trline\tna=Herbata ;; trend")]
         [InlineData("Posnet", "Thermal", null)]
         [InlineData("Posnet", "Thermal HS", null)]
@@ -78,7 +79,7 @@ namespace Tests
         {
             string journal = TestEnv.Journal();
             var printer = Driver(producer, model);
-            string data = "\"" + ReceiptTests.Json.TrimEnd('}') + ",\"invoiceNr\":\"FV/1\",\"clientNip\":\"5260001246\",\"clientData\":\"" + Company + "\",\"SaleDate\":\"2026-12-01\",\"CopyCount\":1}\"";
+            string data = "\"" + PaidInCash.TrimEnd('}') + ",\"invoiceNr\":\"FV/1\",\"clientNip\":\"5260001246\",\"clientData\":\"" + Company + "\",\"SaleDate\":\"2026-12-01\",\"CopyCount\":1}\"";
             var invoice = Invoice.FromJson(data, out ErrorCode parsed);
             Assert.True(parsed.Success);
 

@@ -71,6 +71,7 @@ namespace Tests
         {
             string batch = Newtonsoft.Json.JsonConvert.SerializeObject(new[] { new { Printer = Url(document), DocumentType = "Pdf", DocumentBody = Newtonsoft.Json.JsonConvert.SerializeObject(new[] { Pdf, Pdf }) } });
             Assert.Equal(0, AppTests.Post(fiscal.HTTPServicePort.Value, "PrintDocument", Config.ValidationKey, batch));
+            Assert.Equal(105, AppTests.Post(fiscal.HTTPServicePort.Value, "PrintDocument", Config.ValidationKey, ""));
 
             string soap = "{\"printerAddress\":\"" + Url(document) + "\",\"soapMethodName\":\"PrintPDF\",\"soapMethodParameters\":{\"UniqueKey\":\"" + Config.ValidationKey + "\",\"pdfsBase64\":[\"" + Pdf + "\"]}}";
             Assert.Equal(0, AppTests.Post(fiscal.HTTPServicePort.Value, "makeSoapRequest", Config.ValidationKey, soap));

@@ -30,6 +30,7 @@ namespace FENROREX.Fiskalizator.Common
                 if (maker == null)
                 {
                     result = ErrorLogger.AndLog(new ErrorCode(105, "Error while decoding JSON"));
+                    return null;
                 }
 
                 result = ErrorCode.None;

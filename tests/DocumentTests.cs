@@ -114,10 +114,12 @@ namespace Tests
             var order = new Order { Sn = 1001, DocumentsToPrint = new List<Order.DocumentType> { Order.DocumentType.VatInvoice, Order.DocumentType.SalesConfirmation, Order.DocumentType.FiscalReceipt } };
 
             var result = AppTests.Soap(document.SOAPServicePort).PrintOrderDocument(Config.ValidationKey, order);
+            var invoiceAlone = AppTests.Soap(document.SOAPServicePort).PrintOrderDocument(Config.ValidationKey, new Order { Sn = 1001, DocumentsToPrint = new List<Order.DocumentType> { Order.DocumentType.VatInvoice } });
 
-            Assert.Equal(2, Printed(printerName).Count);
+            Assert.Equal(3, Printed(printerName).Count);
             Assert.Contains("Fiscal receipt: 200", result.ErrorMessage);
             Assert.DoesNotContain("Sales confirmation", result.ErrorMessage);
+            Assert.True(invoiceAlone.Success);
         }
 
         [Fact]

@@ -70,8 +70,17 @@ def local(tag):
     return tag.split("}")[-1]
 
 
+SIMPLE_TYPES = {"int", "long", "string", "boolean", "double", "decimal"}
+
+
+def is_array_item(element):
+    """Literal clients name each array item after its type: a simple one, or a complex "...Type"."""
+    name = local(element.tag)
+    return name in SIMPLE_TYPES or (name.endswith("Type") and len(element) > 0)
+
+
 def to_value(element, index):
-    """An element as a str, a list (SOAP arrays, repeated children) or a dict; href/id resolved."""
+    """An element as a str, a list (SOAP arrays, of one item too) or a dict; href/id resolved."""
     href = element.get("href")
     if href:
         element = index.get(href.lstrip("#"), element)
@@ -79,7 +88,7 @@ def to_value(element, index):
     if not children:
         return element.text or ""
     names = [local(c.tag) for c in children]
-    if any(local(k) == "arrayType" for k in element.attrib) or (len(names) > 1 and len(set(names)) == 1):
+    if any(local(k) == "arrayType" for k in element.attrib) or (len(set(names)) == 1 and (len(names) > 1 or is_array_item(children[0]))):
         return [to_value(c, index) for c in children]
     return {local(c.tag): to_value(c, index) for c in children}
 
@@ -177,14 +186,9 @@ def create_documents(request):
     if not authenticated(request, "system_login", "system_key"):
         return {"errors": errors(1, "Bad login or password")}
     orders = state().get("orders", {})
-    params = request.get("params") or []
-    params = params if isinstance(params, list) else [params]
     sections = {}
-    for param in params:
-        sn = param.get("order_sn")
-        while isinstance(sn, (list, dict)):  # an array of one number, as an array or as its one item
-            sn = sn[0] if isinstance(sn, list) else next(iter(sn.values()))
-        sn = str(sn)
+    for param in request.get("params") or []:
+        sn = str(param.get("order_sn")[0])
         kind = param.get("document_type")
         order = orders.get(sn)
         section = {"vat_invoice": "invoices", "sales_confirmation": "sales_confirmation"}.get(kind, "fiscal_receipts")
@@ -245,8 +249,7 @@ def insert_configuration_backup(request):
     day = (params.get("date") or "")[:10]
     if params.get("hash") != hash_password(device + "_HASH_SALT_PLACEHOLDER" + day):
         return {"errors": errors(4, "Wrong hash")}
-    configs = params.get("configs") or []
-    for config in configs if isinstance(configs, list) else [configs]:
+    for config in params.get("configs") or []:
         raw = base64.b64decode(base64.b64decode(config["configFile"]))
         kind = config.get("configType") or config.get("configType1")  # literal clients send the member's own name
         with open(os.path.join(data_dir("backups", device, kind), "latest"), "wb") as f:
@@ -286,7 +289,7 @@ def add_events(request):
         return {"errors": errors(1, "Bad login or password")}
     events = (request.get("params") or {}).get("events") or []
     with open(os.path.join(data_dir("events"), "events.jsonl"), "a", encoding="utf-8") as f:
-        for event in events if isinstance(events, list) else [events]:
+        for event in events:
             f.write(json.dumps(event) + "\n")
     return {"errors": errors()}
 

@@ -62,6 +62,15 @@ namespace FENROREX.Fiskalizator
             dgvPrinters.RefreshDataSource(Config.PrintersSettings, Config.DocumentPrintersSettings);
         }
 
+        /// <summary>
+        /// Each binding makes the columns anew under the row views' Polish names, the first one again
+        /// when the window is shown.
+        /// </summary>
+        private void dgvPrinters_DataBindingComplete(object sender, DataGridViewBindingCompleteEventArgs e)
+        {
+            dgvPrinters.Localize();
+        }
+
         private PrinterSettings SelectedFiscalPrinter()
         {
             var row = dgvPrinters.IsRowSelected() ? dgvPrinters.CurrentlySelectedPrinter<PrinterAllRowView>() : null;
@@ -364,6 +373,7 @@ namespace FENROREX.Fiskalizator
             this.dgvPrinters.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
             this.dgvPrinters.Size = new System.Drawing.Size(860, 260);
             this.dgvPrinters.TabIndex = 6;
+            this.dgvPrinters.DataBindingComplete += new DataGridViewBindingCompleteEventHandler(this.dgvPrinters_DataBindingComplete);
             // 
             // pnlButtons
             // 

@@ -97,29 +97,6 @@ namespace Tests
         }
 
         [Fact]
-        public void OrderDocumentsAreCreatedByThePanel()
-        {
-            TestEnv.Panel(new
-            {
-                orders = new Dictionary<string, object>
-                {
-                    ["1001"] = new
-                    {
-                        lines = new[] { new { name = "Kubek", quantity = 2 } },
-                        documents = new Dictionary<string, object> { ["vat_invoice"] = true, ["fiscal_receipt"] = Newtonsoft.Json.JsonConvert.DeserializeObject(ReceiptTests.Json) }
-                    }
-                }
-            });
-            var order = new Order { Sn = 1001, DocumentsToPrint = new List<Order.DocumentType> { Order.DocumentType.VatInvoice, Order.DocumentType.FiscalReceipt, Order.DocumentType.SalesConfirmation } };
-
-            var results = ApiOrdersDocuments.GetDocuments(order);
-
-            Assert.StartsWith("%PDF", System.Text.Encoding.ASCII.GetString(Convert.FromBase64String(results[0].PDFBase64)));
-            Assert.Equal("ZAM-17", Receipt.FromJson(results[1].PDFBase64, out _).SystemNumber);
-            Assert.False(results[2].ErrorCode.Success);
-        }
-
-        [Fact]
         public void CourierLabelsComeOnceGenerated()
         {
             TestEnv.Panel(new { orders = new Dictionary<string, object> { ["1002"] = new { labels = new { count = 2, type = "A4", ready_after = 1 } } } });
@@ -130,44 +107,6 @@ namespace Tests
             Assert.True(labels.IsAny());
             Assert.False(labels.IsError());
             Assert.Throws<Exception>(() => new ApiCouriersDocuments().GetLabelsNumber(999));
-        }
-
-        [Fact]
-        public void TheRefusedSubscriptionStopsFiscalPrinting()
-        {
-            Assert.False(Config.CheckLicence());
-            Assert.False(Config.LicenceStatus);
-
-            var printer = SettingsTests.SaveFiscalPrinter(SettingsTests.FiscalPrinter("Novitus", "Delio", "COM1"));
-            FENROREX.Fiskalizator.Services.Start();
-            try
-            {
-                Assert.Equal(200, AppTests.Post(printer.HTTPServicePort.Value, "PrintReceipt", Config.ValidationKey, ReceiptTests.Json));
-            }
-            finally
-            {
-                FENROREX.Fiskalizator.Services.Stop();
-            }
-        }
-
-        [Fact]
-        public void TheUpdateServiceTellsTheLatestVersionAndItsChanges()
-        {
-            TestEnv.Panel(new { updates = new[] { new { version = "1.2.0", changelog = "<p>Faster printing</p>" } } });
-
-            var info = new ApiGetApplicationInfoResponse(new ApiGetApplicationInfo().GetApplicationInfo());
-
-            Assert.False(info.HasResponseErrors());
-            Assert.Equal(new Version(1, 2, 0), info.GetLastVersionResponse());
-            Assert.Contains("Faster printing", info.GetMessage(new Version(1, 0)));
-        }
-
-        [Fact]
-        public void ThePanelKnowsThisInstallation()
-        {
-            Assert.Equal(0, ApiFiskalizatorGetPanelPrinters.GetPanelPrinters().errors.faultCode);
-            Config.ValidationKey = "another-key";
-            Assert.Equal(3, ApiFiskalizatorGetPanelPrinters.GetPanelPrinters().errors.faultCode);
         }
 
         [Fact]

@@ -83,6 +83,8 @@ namespace Tests
             try
             {
                 Assert.Equal(117, Post(port, "testConnection", Config.ValidationKey));
+                Assert.Equal(103, Post(port, "testConnection", "wrong"));
+                Assert.Equal(117, Post(port, "testConnection", Config.ValidationKey));
             }
             finally
             {
@@ -92,6 +94,9 @@ namespace Tests
             var soap = Soap(document.SOAPServicePort);
             Assert.True(soap.CheckFiskalizatorConnection(Config.ValidationKey));
             Assert.False(soap.CheckFiskalizatorConnection("wrong"));
+
+            Config.PrintersSettings = Printers.Empty;
+            Assert.Equal(131, Post(port, "PrintReceipt", Config.ValidationKey, ReceiptTests.Json));
         }
 
         [Fact]
@@ -163,6 +168,25 @@ namespace Tests
             Assert.True(printer.PrintPurchasersNip);
             Assert.Equal(SystemNumberType.QrCode, printer.PrintSystemNumber);
             Assert.Equal(PaymentType.Other, printer.OnDeliveryPayment);
+        }
+
+        [Fact]
+        public void TheCalroTixVariantKeepsThePaymentChoiceWhereItIs()
+        {
+            var branch = Config.AppBranch;
+            Config.AppBranch = ApplicationBranch.CalroTix;
+            try
+            {
+                using (var dialog = Shown(new AdvancedPrinterSettingsForm(SettingsTests.FiscalPrinter("Posnet", "HD E", "COM1"))))
+                {
+                    Assert.True(Find<TextBox>(dialog, "lblOnDeliveryPaymentCaption").Top > Find<TextBox>(dialog, "textBox2").Bottom);
+                    Assert.True(Find<ComboBox>(dialog, "cbxOnDeliveryPaymentForms").Bottom < Find<GroupBox>(dialog, "grpReceiptInfo").Height);
+                }
+            }
+            finally
+            {
+                Config.AppBranch = branch;
+            }
         }
 
         [Fact]

@@ -187,6 +187,20 @@ namespace Tests
                 Assert.Equal(12.00m, receipt.Items[0].PriceGrossBeforeDiscount);
                 Assert.Same(receipt, receipt.Items[1].Parent);
             }
+
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+            try
+            {
+                Receipt comma = Receipt.FromJson(Json.Replace("\"10.00\"", "\"10,00\"").Replace("\"25.50\"", "\"25,50\""), out ErrorCode parsed);
+                Assert.True(parsed.Success);
+                Assert.Equal(10.00m, comma.Items[0].PriceGross);
+                Assert.Equal(25.50m, comma.TotalPaid);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
@@ -260,9 +274,13 @@ namespace Tests
         {
             var receipt = Receipt.FromJson(Json, out _);
             receipt.Currency = "eur";
+            receipt.Items[0].bonus = true;
+            Assert.True(new ReceiptCorrector(receipt, false).Process().Success);
+            Assert.Equal(12.00m, receipt.Items[0].PriceGrossBeforeDiscount);
             Assert.True(new ReceiptCorrector(receipt, true).Process().Success);
             Assert.Equal("EUR", receipt.Currency);
             Assert.Equal("PLN", receipt.OrderCurrency);
+            Assert.Equal(10.00m, receipt.Items[0].PriceGrossBeforeDiscount);
 
             receipt.Items[1].PriceGross = 0;
             Assert.Equal(24, new ReceiptCorrector(receipt, true).Process().Code);

@@ -132,6 +132,9 @@ namespace Tests
 
             Assert.Single(Printed(printerName));
             Assert.Single(result.ErrorMessage.Split(new[] { "Sales confirmation:" }, StringSplitOptions.None).Skip(1));
+
+            Config.ShopName = "127.0.0.1:1";
+            Assert.Equal(1, AppTests.Soap(document.SOAPServicePort).PrintOrderDocument(Config.ValidationKey, order).Code);
         }
 
         [Fact]

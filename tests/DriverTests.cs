@@ -22,11 +22,12 @@ namespace Tests
             TestEnv.Settings();
         }
 
-        private static FiscalPrinter Driver(string producer, string model)
+        private static FiscalPrinter Driver(string producer, string model, PaymentType onDelivery = PaymentType.Cash)
         {
             var settings = SettingsTests.FiscalPrinter(producer, model, "COM1");
             settings.PrintRebates = true;
             settings.PrintPurchasersNip = true;
+            settings.OnDeliveryPayment = onDelivery;
             FiscalPrintersFactory.Instance.LoadDefaultFile();
             var printer = FiscalPrintersFactory.Instance.GetPrinterBySettings(settings);
             printer.InitializePrinter();
@@ -131,6 +132,96 @@ namespace Tests
 
             Assert.False(result.Success);
             Assert.Equal(code, result.Code);
+        }
+
+        [Fact]
+        public void ANovitusInvoiceWithAFailedItemIsCancelledAndReported()
+        {
+            string journal = TestEnv.Journal("InvoicePrintItem");
+            var invoice = Invoice.FromJson("\"" + PaidInCash.TrimEnd('}') + ",\"invoiceNr\":\"FV/1\",\"clientNip\":\"5260001246\",\"clientData\":\"Firma\"}\"", out _);
+
+            var result = Driver("Novitus", "Delio").PrintInvoice(invoice);
+
+            Assert.Equal(122, result.Code);
+            AssertJournal(journal, "cancel");
+        }
+
+        [Fact]
+        public void APosnetInvoiceNamesTheOnDeliverySubstituteAndCutsItsCommentAtTwoHundred()
+        {
+            string journal = TestEnv.Journal();
+            var invoice = Invoice.FromJson("\"" + PaidInCash.TrimEnd('}') + ",\"invoiceNr\":\"FV/1\",\"clientNip\":\"5260001246\",\"clientData\":\"Firma\",\"additionalText\":\"" + new string('c', 201) + "\"}\"", out _);
+            invoice.Receipt.PaymentType = PaymentType.OnDelivery;
+
+            Assert.True(Driver("Posnet", "Temo").PrintInvoice(invoice).Success);
+
+            AssertJournal(journal, "\tpt=Cash\t");
+            string comment = TestEnv.Read(journal).Single(l => l.StartsWith("posnet\ttrfvcomment"));
+            Assert.Equal(200, comment.Substring(comment.IndexOf("nc=") + 3).Count(c => c == 'c'));
+        }
+
+        [Theory]
+        [InlineData("Novitus", "Delio")]
+        [InlineData("Elzab", "Mera")]
+        [InlineData("Posnet", "Temo")]
+        [InlineData("Posnet", "Thermal")]
+        [InlineData("Innova", "Profit")]
+        public void PaidOnDeliveryPrintsWhenOnDeliveryIsConfiguredAsItsOwnSubstitute(string producer, string model)
+        {
+            TestEnv.Journal();
+            var receipt = Receipt();
+            receipt.PaymentType = PaymentType.OnDelivery;
+
+            Assert.True(Driver(producer, model, PaymentType.OnDelivery).PrintReceipt(receipt).Success);
+        }
+
+        [Fact]
+        public void InnovaStartsEachReceiptAnew()
+        {
+            string journal = TestEnv.Journal();
+            var printer = Driver("Innova", "Profit");
+
+            Assert.True(printer.PrintReceipt(Receipt()).Success);
+            Assert.True(printer.PrintReceipt(Receipt()).Success);
+
+            Assert.Equal(2, TestEnv.Read(journal).Count(l => l == "innova\topen\tdocument=receipt"));
+            Assert.Equal(2, TestEnv.Read(journal).Count(l => l == "innova\tclose\ttotal=25.5"));
+        }
+
+        [Fact]
+        public void PosnetThermalTotalsTheLinesAsPrinted()
+        {
+            string journal = TestEnv.Journal();
+            var receipt = Receipt();
+            foreach (var item in receipt.Items)
+            {
+                item.PriceGross = item.PriceGrossBeforeDiscount = 10.01m;
+                item.Quantity = 0.333m;
+            }
+
+            Assert.True(Driver("Posnet", "Thermal").PrintReceipt(receipt).Success);
+
+            AssertJournal(journal, "value=3.33\t.* ;; close\ttotal=6.66\t");
+        }
+
+        [Fact]
+        public void PosnetThermalHsSendsAFractionalQuantityWithADotUnderAPolishCulture()
+        {
+            string journal = TestEnv.Journal();
+            var receipt = Receipt();
+            receipt.Items[1].Quantity = 1.5m;
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("pl-PL");
+            try
+            {
+                Driver("Posnet", "Thermal HS").PrintReceipt(receipt);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            AssertJournal(journal, "line\tname=Herbata\tqty=1\\.5\t");
         }
 
         [Fact]

@@ -143,6 +143,11 @@ namespace Tests
             again.Add("Port", "8080");
             again.Add("Shop", "shop.test");
             Assert.True(again.Check());
+
+            var fewer = new OptionsConfig(file);
+            fewer.Add("Port", "8080");
+            Assert.False(fewer.Check());
+            Assert.Equal("", fewer.GetChangeReport());
         }
 
         [Fact]

@@ -62,6 +62,11 @@ namespace Tests
             Config.PrintersSettings = Printers.Empty;
             new RestorePrintersSettings().Restore(backup);
             Assert.Equal(saved, File.ReadAllText(Config.PrintersConfigFilePath));
+
+            DateTime lastBackup = Config.LastBackupApplicationConfig;
+            File.WriteAllText(Path.Combine(TestEnv.PanelDir, "state.json"), "{}");
+            SettingsBackupHelper.SendBackup();
+            Assert.Equal(lastBackup, Config.LastBackupApplicationConfig);
         }
 
         [Fact]

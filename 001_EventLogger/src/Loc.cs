@@ -36,7 +36,7 @@ namespace AACE.Localization
 
         public static string GetMD5HashFromFile(string fileName)
         {
-            FileStream file = new FileStream(fileName, FileMode.Open);
+            FileStream file = new FileStream(fileName, FileMode.Open, FileAccess.Read);
             MD5 md5 = new MD5CryptoServiceProvider();
             byte[] retVal = md5.ComputeHash(file);
             file.Close();
@@ -253,7 +253,8 @@ namespace AACE.Localization
                        CurrentTranslation.Translation.Add("WystawfaktureVATBig", "Issue Vat invoice");
                    }
 
-                 if (pLanguage == Lang.Pl)
+                 // Any other language, German included, has no pack of its own and uses Polish.
+                 else
                  {
                      CurrentTranslation = new XmlLanguageDictionary(EventLogger.Properties.Resources.pol_langpack, "47ca1a75d58dc9164aef266649e095b7");
                      CurrentTranslation.Translation.Add("WystawfaktureVATBig", "Wystaw fakturę VAT");
@@ -498,7 +499,8 @@ namespace AACE.Localization
             {
                 CheckedListBox combo = obj as CheckedListBox ;
 
-           
+                // Data-bound items are left alone, as for combo boxes.
+                if (combo.DataSource == null)
                     for (int i = 0; i < combo.Items.Count; i++)
                     {
 

@@ -107,7 +107,7 @@ namespace EventLogger
     {
       // Log name and source are one and the same string, so each application that sets LogName
       // gets its own log and source.
-      EventLog log = new EventLog(LogName) { Source = LogName };
+      using EventLog log = new EventLog(LogName) { Source = LogName };
 
       // Every failure is swallowed, including a missing right to create the source, so logging
       // never throws into the caller.
@@ -214,7 +214,7 @@ namespace EventLogger
         List<ApiEventLog.eventType> eventsList = new List<ApiEventLog.eventType>();
         // создание списка записей
         List<int> deleteIndexes = new List<int>();
-        EventLog log = new EventLog(LogName);
+        using EventLog log = new EventLog(LogName);
 
         // чтение записей из журнала лога
         foreach (EventLogEntry entry in log.Entries)

@@ -63,7 +63,7 @@ namespace EventLogger
 
 
             XmlSerializer ser = new XmlSerializer(typeof(OptionsColletion));
-            FileStream stream = new FileStream(file, FileMode.Open);
+            using FileStream stream = new FileStream(file, FileMode.Open);
             // Prohibiting DTDs makes a file that contains one fail with an XmlException instead of
             // being processed.
             XmlReader reader = new XmlTextReader(stream) { DtdProcessing = DtdProcessing.Prohibit };
@@ -93,9 +93,10 @@ namespace EventLogger
                 LastOptions = LoadOptions(OptionsFilePath);
 
                 // Options are compared by position, so both lists must keep the same order.
-                // Current options beyond the stored count are not checked.
+                // Current options beyond the stored count are not checked; a stored option with
+                // no current one counts as a change.
                 for (int i = 0; i < LastOptions.Count; i++)
-                    if ((LastOptions[i].Name != CurrentOptions[i].Name) || (LastOptions[i].value != CurrentOptions[i].value))
+                    if (i >= CurrentOptions.Count || (LastOptions[i].Name != CurrentOptions[i].Name) || (LastOptions[i].value != CurrentOptions[i].value))
                         return false;
                 return true;
 
@@ -104,12 +105,12 @@ namespace EventLogger
 
         /// <summary>
         /// Lists changed values by position, one per line, such as "Port: 80 =&gt; 8080". Renamed
-        /// options are not reported.
+        /// options, and stored options with no current one, are not reported.
         /// </summary>
         public string GetChangeReport()
         {
           string result="" ;
-                for (int i = 0; i < LastOptions.Count; i++)
+                for (int i = 0; i < LastOptions.Count && i < CurrentOptions.Count; i++)
                     if ((LastOptions[i].value != CurrentOptions[i].value))
                         result += LastOptions[i].Name + ": " + LastOptions[i].value + " => " + CurrentOptions[i].value + Environment.NewLine ;
                 return result ;

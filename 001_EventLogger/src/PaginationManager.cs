@@ -20,7 +20,8 @@ namespace EventLogger
             // and the rows bound to the grid.
             set
             {
-                if(value<1 && value >= BindingSource.Count)
+                // Page 1 is always accepted, so an empty list still shows its labels.
+                if (value < 1 || (value > 1 && (value - 1) * entriesPerPage >= BindingSource.Count))
                     return;
                 _currentPage = value;
                 CurrentPageLabel.Text = _currentPage.ToString();

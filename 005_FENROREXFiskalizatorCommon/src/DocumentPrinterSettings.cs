@@ -251,9 +251,8 @@ namespace FENROREX.Fiskalizator.Common
             }
             else
             {
-                // Equality is decided by the name hash, so different names with colliding hashes
-                // also compare equal.
-                result = GetHashCode() == obj.GetHashCode();
+                // Equality is decided by the name, the same value the hash is built from.
+                result = PrinterName == ((DocumentPrinterSettings)obj).PrinterName;
             }
             return result;
         }

@@ -603,8 +603,8 @@ namespace FENROREX.Fiskalizator.Common
 		}
 
 		/// <summary>
-		/// cashName must be a number. If it does not parse, fiscalPortNumber becomes 0 and is still
-		/// sent, so only a negative number is rejected here.
+		/// cashName must be a number from 1 to 99; anything else, a name that does not parse
+		/// included, is rejected here.
 		/// </summary>
 		public override ErrorCode CashierLogin(string cashierName, string cashName)
 		{
@@ -612,7 +612,7 @@ namespace FENROREX.Fiskalizator.Common
 			var cashNameStrippedNonNumeric = cashName;
 			int.TryParse(cashNameStrippedNonNumeric, out fiscalPortNumber);
 
-			if (fiscalPortNumber < 0)
+			if (fiscalPortNumber < 1 || fiscalPortNumber > 99)
 			{
 				return ErrorLogger.AndLog(ElzabErrorCode(1871, "NiepoprawnyNumerKasyZakres199".TranslateKey()));
 			}

@@ -105,11 +105,12 @@ namespace FENROREX.Fiskalizator.Common
             int i = 0;
             var charCount = 0;
 
-            // Each pass splits line i and moves on, so the loop ends once the current tail fits in
-            // maxLineLength.
-            while (lineList[i].Length > maxLineLength)
+            // Each pass splits line i if it is too long, counts it and moves on, so the last line
+            // counts towards maxDataLength too.
+            while (i < lineList.Count)
             {
-                SplitLine(lineList, separators, i, maxLineLength, true);
+                if (lineList[i].Length > maxLineLength)
+                    SplitLine(lineList, separators, i, maxLineLength, true);
                 charCount += lineList[i].Length;
                 // With maxDataLength 100 and charCount 110, the last line loses its final 10
                 // characters and any following tail is dropped.

@@ -46,6 +46,7 @@ namespace FENROREX.Fiskalizator.Common
             if (PreSettings.AllowDummyPrintersPrinting)
             {
                 this.port = port;
+                _settings = settings;
             }
             else
             {
@@ -122,10 +123,11 @@ namespace FENROREX.Fiskalizator.Common
             string errorMessage = "";
             if (!PreSettings.AllowDummyPrintersPrinting)
             {
-                // TRpfn is called only with a real printer; dummy mode falls through to a false
-                // result with an empty message.
+                // TRpfn is called only with a real printer and answers an empty message when the
+                // form is accepted; dummy mode falls through to a false result with an empty
+                // message.
                 errorMessage = p.TRpfn(0, paymentFormId, 0, (double)value, paymentFormName);
-                if (!string.IsNullOrEmpty(errorMessage)) return new KeyValuePair<bool, string>(true, null);
+                if (string.IsNullOrEmpty(errorMessage)) return new KeyValuePair<bool, string>(true, null);
             }
 
             return new KeyValuePair<bool, string>(false, errorMessage);
@@ -233,13 +235,15 @@ namespace FENROREX.Fiskalizator.Common
                 p.OpenPort(true);
                 p.LBTRSHDR(0);
             }
-            // Added before the VAT check, so a cancelled receipt still leaves its value in sum.
+            // Added before the VAT check; a cancelled receipt resets the count and the sum.
             sum += item.PriceGross * item.Quantity;
 
             if (vat == 0)
             {
                 p.CANCELTR();
                 p.OpenPort(false);
+                lines = 0;
+                sum = 0;
                 return -1;
             }
 
@@ -264,6 +268,9 @@ namespace FENROREX.Fiskalizator.Common
             p.LBTRXEND1((double)sum);
             // The drawer is opened as part of closing the receipt.
             p.LBDSPdrawer();
+            // The next receipt starts with its own header and sum.
+            lines = 0;
+            sum = 0;
         }
 
         public int OpenDrawer(out ErrorCode error)

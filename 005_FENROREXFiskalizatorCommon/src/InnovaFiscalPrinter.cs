@@ -183,6 +183,10 @@ namespace FENROREX.Fiskalizator.Common
         /// </summary>
         public override ErrorCode OpenDrawer()
         {
+            if (!printer.Constructed)
+            {
+                return ErrorLogger.AndLog(InovaErrorCode(850, "SterownikDrukarkiNieZostalZainicjowanyPrawidlowoProszeSprobowacPonownie".TranslateKey()));
+            }
             ErrorCode error;
             int openDrawerResult = printer.OpenDrawer(out error);
             if (openDrawerResult == 1)

@@ -136,6 +136,7 @@ namespace FENROREX.Fiskalizator.Common
                 if (invoiceWrapper == null)
                 {
                     result = ErrorLogger.AndLog(new ErrorCode(105, "Error while decoding JSON"));
+                    return null;
                 }
             }
             catch (Exception ex)

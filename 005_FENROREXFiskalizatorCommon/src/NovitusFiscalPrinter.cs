@@ -320,14 +320,16 @@ namespace FENROREX.Fiskalizator.Common
 
                 decimal totalPaid = receipt.TotalPaid;
             // Only EUR is handled here; any other currency skips the exchange-rate step. A rate
-            // that is zero, negative or unparsable stops the receipt before the summary, and the
-            // receipt stays open on the device.
+            // that is zero, negative or unparsable aborts the receipt before the summary.
             if (receipt.Currency == "EUR")
                 {
                     exchangeRate = Config.GetDecimal(receipt.ExchangeRate);
                     if (exchangeRate <= 0.0M)
+                    {
+                        fiscalPrinter.AbortReceipt();
                         return ErrorLogger.AndLog(ErrorLogger.AndLog(NovitusErrorCode(123,
                             "NieprawidlowyKursWalutyEUR"), receipt.ExchangeRate, exchangeRate));
+                    }
 
                     fiscalPrinter.PaymentCashEUR((double)exchangeRate, 
                         Math.Round((double)receipt.TotalGrossPriceInCurrency, 2), 
@@ -508,12 +510,12 @@ namespace FENROREX.Fiskalizator.Common
             // drukuj pozycje
             receiptNotCompleted = PrintInvoiceItems(invoice.Receipt.Items, invoice.Receipt.AsZero);
 
+            // The item's error text stays in PrintInvoiceItems, so the failure is reported by its
+            // code alone.
             if (receiptNotCompleted)
             {
                 fiscalPrinter.InvoiceCancel();
-                if (result.Length > 0)
-                    return ErrorLogger.AndLog(NovitusErrorCode(122, result));
-                return ErrorCode.None;
+                return ErrorLogger.AndLog(NovitusErrorCode(122, result));
             }
 
             
@@ -522,7 +524,10 @@ namespace FENROREX.Fiskalizator.Common
             {
                 exchangeRate = Config.GetDecimal(invoice.Receipt.ExchangeRate);
                 if (exchangeRate <= 0.0M)
+                {
+                    fiscalPrinter.InvoiceCancel();
                     return ErrorLogger.AndLog(ErrorLogger.AndLog(NovitusErrorCode(123, "NieprawidlowyKursWalutyEUR"), invoice.Receipt.ExchangeRate, exchangeRate));
+                }
 
                 fiscalPrinter.PaymentCashEUR((double)exchangeRate,
                     Math.Round((double)invoice.Receipt.TotalGrossPriceInCurrency, 2),

@@ -173,7 +173,7 @@ namespace FENROREX.Fiskalizator.Common
 						var ile_brutto = Math.Round(netto*item.Quantity, 2);
 						var ilosc_brutto = ile_brutto.ToString();
 						ilosc_brutto = ilosc_brutto.Replace(',', '.');
-						var ilosc = item.Quantity.ToString();
+						var ilosc = item.Quantity.ToString().Replace(',', '.');
 
 						// Example for line 2 of 1.5 items at 4.20 in rate A:
 						// "2$lName\r1.5\rA/4.20/6.30/".

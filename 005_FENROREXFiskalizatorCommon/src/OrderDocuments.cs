@@ -106,7 +106,7 @@ namespace FENROREX.Fiskalizator.Common
         /// </summary>
         void ProcessErrorCode()
         {
-            if (IsErrors == false)
+            if (_results == null || IsErrors == false)
                 return;
 
             //dont show error if all errors are forbiddenByAutomatic

@@ -39,7 +39,7 @@ namespace FENROREX.Fiskalizator.Common
 
             if (printers.Any(p => p == null))
             {
-                var nullPrinters = String.Join(", ", printers.Select((idx, p) => String.Format("{0}# {1}", idx, p.ToString())).ToArray());
+                var nullPrinters = String.Join(", ", printers.Select((p, idx) => String.Format("{0}# {1}", idx, p)).ToArray());
                 throw new NullReferenceException("One or more PrinterSettings objects were null. " + nullPrinters);
             }
 

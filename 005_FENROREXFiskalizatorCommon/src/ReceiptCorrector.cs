@@ -24,6 +24,10 @@ namespace FENROREX.Fiskalizator.Common
         public ErrorCode Process()
         {
             AddMissingSettings();
+            if (_applyRebates)
+            {
+                ApplyRebates();
+            }
             // Missing currencies are filled in before the check. Any item with a gross price of
             // zero or less stops printing with error code 24.
             if (this._receipt.Items.Any(item => item.PriceGross <= 0))

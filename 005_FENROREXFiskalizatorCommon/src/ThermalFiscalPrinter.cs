@@ -205,12 +205,15 @@ namespace FENROREX.Fiskalizator.Common
 				found_symbol = _settings.GetSymbolByVat(item.Vat, item.VatFree, ForcedVatSymbol);
 				var productName = Config.GetFinalProductName(item, ForcedVatSymbol, MaxLineLength, receipt.AsZero, _settings.IdentifyReceiptItems).Replace('/', ' ');
 
-				// Returns without cancelling the receipt already opened by LBTRSHDR and without
-				// closing the port.
+				// Cancels the receipt already opened by LBTRSHDR and closes the port before returning.
 				if (found_symbol == "")
+				{
+					printer.LBTREXITCAN(0, "", "", "");
+					ClosePort();
 					return ErrorLogger.AndLog(
 						ThermalErrorCode(841,
 							LocExtensions.TranslateKey("BladPodczasProbyWydrukuParagonu") + ". " + GetError(18)));
+				}
 
 				// The discount passed is per unit times quantity, e.g. 10.00 before and 8.00 after
 				// for 3 pieces gives 6.00.
@@ -219,9 +222,9 @@ namespace FENROREX.Fiskalizator.Common
 					GetPosnetFF(Math.Round(item.PriceGrossBeforeDiscount, 2)),
 					GetPosnetFF(Math.Round(item.PriceGrossBeforeDiscount*item.Quantity, 2)), GetPosnetFF(discount*item.Quantity), "");
 
-				// The total is summed from unrounded discounted line values and rounded only once
-				// before LBTREXIT.
-				sum += item.PriceGross*item.Quantity;
+				// The total is the sum of the line values as sent: the rounded line gross less the
+				// line discount, rounded as GetPosnetFF writes it.
+				sum += Math.Round(item.PriceGrossBeforeDiscount*item.Quantity, 2) - (discountFlag == 0 ? 0 : Math.Round(discount*item.Quantity, 2, MidpointRounding.AwayFromZero));
 
 				if (result != 0)
 					break;
@@ -239,8 +242,8 @@ namespace FENROREX.Fiskalizator.Common
 					GetPosnetFF(Math.Round(sum, 2)),
 					"");
 
-			// On failure the receipt is cancelled only if the printer still reports it open;
-			// otherwise None is returned.
+			// On failure the receipt is cancelled if the printer still reports it open, and the
+			// error is returned unless dummy printing is allowed.
 			if (result != 0)
 			{
 				response = printer.THLSendENQ();
@@ -253,6 +256,9 @@ namespace FENROREX.Fiskalizator.Common
 								ThermalErrorCode(841,
 									LocExtensions.TranslateKey("BladPodczasProbyWydrukuParagonuFunkcjaTHLSendENQZwrocilaNieprawidlowaWartosc") + ": " + errorToLog), response);
 					}
+				if (!PreSettings.AllowDummyPrintersPrinting)
+					return ErrorLogger.AndLog(ThermalErrorCode(841,
+						LocExtensions.TranslateKey("BladPodczasProbyWydrukuParagonu") + ". " + GetError(result)), result);
 			}
 
 			return ErrorCode.None;

@@ -74,10 +74,9 @@ namespace FENROREX.Fiskalizator.Common
 
         public bool CheckPrinter()
         {
-            // The OpenPort result is overwritten, so only the close result decides the return
-            // value.
+            // The port is closed only when it opened, and both results decide the return value.
             int num = OpenPort();
-            num = printer.THLClosePort();
+            if (num == 0) num = printer.THLClosePort();
             return num == 0;
         }
 
@@ -142,11 +141,10 @@ namespace FENROREX.Fiskalizator.Common
                         decimal num4 = decimal.Round(priceGross * receiptItem.Quantity, 2);
                         string str4 = num4.ToString();
                         str4 = str4.Replace(',', '.');
-                        string str5 = receiptItem.Quantity.ToString();
+                        string str5 = receiptItem.Quantity.ToString().Replace(',', '.');
                         // Item frame: line number, "$l", name CR, quantity CR, then "symbol/unit
                         // price/line gross/". Example for line 2: "2$lMilk<CR>3<CR>A/1.50/4.50/".
-                        // The quantity is written with the current culture and is not converted
-                        // like the prices.
+                        // The quantity gets a '.' separator like the prices.
                         string str6 = b + "$l";
                         str6 = str6 + empty2 + CR;
                         str6 = str6 + str5 + CR;
@@ -216,13 +214,14 @@ namespace FENROREX.Fiskalizator.Common
             }
             else
             {
-                // A receipt that failed partway is cancelled here. The method still returns
-                // ErrorCode.None on this path.
+                // A receipt that failed partway is cancelled here and its error returned.
                 CancelReceiptIfOpen();
                 empty = GetError(num2);
             }
             printer.THLClosePort();
-            return ErrorCode.None;
+            return num2 == 0
+                ? ErrorCode.None
+                : ErrorLogger.AndLog(TorelDupErrorCode(0x349, "WystapilNieoczekiwanyBladPodczasProbyWydrukuParagonu".TranslateKey() + ": " + empty), num2, receipt);
         }
 
         public override ErrorCode TestFiscalPrinterConnection()

@@ -45,12 +45,12 @@ namespace FENROREX.Fiskalizator.Common
 
         public static int GetDataGridViewHeight(DataGridView dataGridView)
         {
-            // When headers are visible, only the header height is returned and the row heights are
-            // ignored.
+            // The header height, when headers are visible, plus the heights of the visible rows.
             int height
-                = dataGridView.ColumnHeadersVisible
+                = (dataGridView.ColumnHeadersVisible
                     ? dataGridView.ColumnHeadersHeight
-                    : dataGridView
+                    : 0)
+                  + dataGridView
                         .Rows
                         .OfType<DataGridViewRow>()
                         .Where(r => r.Visible)

@@ -80,7 +80,8 @@ namespace FENROREX.Fiskalizator
         {
             // The comparison ignores case, so "Delio" and "HD E" also get the option.
             var model = _editedPrinter.FiscalPrinterModel.ToLower();
-            var useSpecialSettingsForSystemNumer = (model == "delio" || model == "hd e");
+            // The variant that hides panel5 for good keeps it hidden.
+            var useSpecialSettingsForSystemNumer = (model == "delio" || model == "hd e") && !ApplicationType.IsCalrotix;
             if (useSpecialSettingsForSystemNumer)
             {
                 panel5.Show();
@@ -108,22 +109,13 @@ namespace FENROREX.Fiskalizator
 
         private void PrepareWindowStyle()
         {
-            // Hides the order number panel and closes its gap. With panel5 at 120 high, the group
-            // shrinks from 418 to 298, the form loses 120, and the payment controls move up by
-            // 120.
+            // Hides the order number panel, the last one in the group. With panel5 at 120 high,
+            // the group shrinks from 418 to 298 and the form loses 120; the payment controls
+            // above it stay where they are.
             if (ApplicationType.IsCalrotix)
             {
-                Action<Control, int, int> move = (Control element, int x, int y) =>
-                {
-                    Point loc = element.Location;
-                    loc.X += x;
-                    loc.Y += y;
-                    element.Location = loc;
-                };
                 textBox1.Text = "OpcjaTaPozwalaNaJednoznacznaIdentyfikacjeTowaruPoprzezDodanieDoNazwyIDTowaruZPaneluGarveRelShop".TranslateKey() + ".";
                 panel5.Hide();
-                move(lblOnDeliveryPaymentCaption, 0, -panel5.Height);
-                move(cbxOnDeliveryPaymentForms, 0, -panel5.Height);
                 grpReceiptInfo.Height = grpReceiptInfo.Height - panel5.Height;
                 this.Height -= panel5.Height;
             }

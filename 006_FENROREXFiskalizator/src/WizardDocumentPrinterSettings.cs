@@ -152,8 +152,8 @@ namespace FENROREX.Fiskalizator
 
         private void SelectPrinter(string printerName)
         {
-            // A null or empty name selects the first printer. A name not in the list leaves the
-            // current selection unchanged.
+            // A null or empty name selects the first printer, if there is one. A name not in the
+            // list leaves the current selection unchanged.
             if (printerName != string.Empty && printerName != null)
             {
                 if (printers.Contains(printerName))
@@ -163,7 +163,7 @@ namespace FENROREX.Fiskalizator
                     this.printerName = printerName;
                 }
             }
-            else
+            else if (cmbPrinters.Items.Count > 0)
             {
                 cmbPrinters.SelectedIndex = 0;
                 this.printerName = cmbPrinters.SelectedValue.ToString();

@@ -26,7 +26,7 @@ namespace innovax
 
     /// <summary>
     /// The device: calls succeed and are journalled; a call named in FISKAL_FAIL answers as the
-    /// device does when it fails (false, -1, an empty string or 0).
+    /// device does when it fails (false, -1, 0, or an error message where success is empty).
     /// </summary>
     public class printerClass : printer
     {
@@ -60,9 +60,9 @@ namespace innovax
 
         public string TRpfn(int mode, int formId, int reserved, double value, string name)
         {
-            if (Journal.Fails("TRpfn")) return "";
+            if (Journal.Fails("TRpfn")) return "Payment form refused";
             Journal.Write(Driver, "payment", "code", formId, "name", name, "amount", value);
-            return "OK";
+            return "";
         }
 
         public void TRpayIn(int mode, double paid, string text) { Journal.Write(Driver, "paid", "amount", paid); }

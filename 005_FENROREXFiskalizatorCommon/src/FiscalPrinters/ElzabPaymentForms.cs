@@ -41,11 +41,12 @@ namespace FENROREX.Fiskalizator.Common.FiscalPrinters
                 case PaymentType.Other:
                     return "inna".TranslateKey();
                 case PaymentType.OnDelivery:
-                    // Other on delivery gets its own "cash on delivery" label. Any other type
-                    // reuses that type's name. A configured OnDelivery would recurse without end.
+                    // Other (or a configured OnDelivery) on delivery gets its own "cash on delivery"
+                    // label. Any other type reuses that type's name.
                     switch (_onDeliveryPaymentType)
                     {
                         case PaymentType.Other:
+                        case PaymentType.OnDelivery:
                             return "zaPobraniem".TranslateKey();
                         default:
                             return ToPaymentName(_onDeliveryPaymentType);

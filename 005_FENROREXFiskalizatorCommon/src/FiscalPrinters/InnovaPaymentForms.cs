@@ -31,9 +31,8 @@ namespace FENROREX.Fiskalizator.Common.FiscalPrinters
         public int ToInt(PaymentType paymentType)
         {
             // Cash-on-delivery is resolved to the configured type first, so the OnDelivery entry
-            // in the map is only reached if that recursion is avoided. If the configured type is
-            // itself OnDelivery, the recursion never ends.
-            if (paymentType == PaymentType.OnDelivery)
+            // in the map is only reached when the configured type is itself OnDelivery.
+            if (paymentType == PaymentType.OnDelivery && _onDeliveryPaymentType != PaymentType.OnDelivery)
             {
                 return ToInt(_onDeliveryPaymentType);
             }
@@ -100,7 +99,8 @@ namespace FENROREX.Fiskalizator.Common.FiscalPrinters
                 case PaymentType.OnDelivery:
                     switch (_onDeliveryPaymentType)
                     {
-                        case PaymentType.Other: return "zaPobraniem".TranslateKey().ToUpper();
+                        case PaymentType.Other:
+                        case PaymentType.OnDelivery: return "zaPobraniem".TranslateKey().ToUpper();
                         default:
                             {
                                 return ToPaymentName(_onDeliveryPaymentType);

@@ -94,7 +94,7 @@ namespace FENROREX.Fiskalizator.Common.FiscalPrinters
                     }
                 case PaymentType.OnDelivery:
                     {
-                        return ToDriverCode(_onDeliveryPaymentType);
+                        return ToDriverCode(_onDeliveryPaymentType == PaymentType.OnDelivery ? PaymentType.Other : _onDeliveryPaymentType);
                     }
                 case PaymentType.Other:
                     {
@@ -129,6 +129,7 @@ namespace FENROREX.Fiskalizator.Common.FiscalPrinters
                     switch (_onDeliveryPaymentType)
                     {
                         case PaymentType.Other:
+                        case PaymentType.OnDelivery:
                             return "zaPobraniem".TranslateKey();
                         default:
                             return ToPaymentName(_onDeliveryPaymentType);

@@ -41,7 +41,7 @@ namespace FENROREX.Fiskalizator.Common.FiscalPrinters
                 case PaymentType.Other:
                     return Other;
                 case PaymentType.OnDelivery:
-                    return ToInt(_onDeliveryPaymentType);
+                    return _onDeliveryPaymentType == PaymentType.OnDelivery ? Other : ToInt(_onDeliveryPaymentType);
             }
             return Other;
         }
@@ -64,6 +64,7 @@ namespace FENROREX.Fiskalizator.Common.FiscalPrinters
                     switch (_onDeliveryPaymentType)
                     {
                         case PaymentType.Other:
+                        case PaymentType.OnDelivery:
                             return "zaPobraniem".TranslateKey();
                         default:
                             return ToPaymentName(_onDeliveryPaymentType);

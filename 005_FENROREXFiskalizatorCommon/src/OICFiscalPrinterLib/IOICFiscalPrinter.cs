@@ -281,12 +281,8 @@ namespace OICFiscalPrinterLib
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		bool InvoiceFinalize([In] int EndType);
 
-		/// <summary>
-		/// PreserveSig takes the native return value as-is. A failing HRESULT here does not turn
-		/// into an exception as it does for the other members.
-		/// </summary>
 		[DispId(371)]
-		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+		[MethodImpl(MethodImplOptions.InternalCall)]
 		bool PrintCustomerIdentifier([In] OICFPBuyerTaxPayerIDType IdentifierType, [In][MarshalAs(UnmanagedType.BStr)] string Identifier);	
 	}
 

@@ -18,7 +18,7 @@ namespace FENROREX.Fiskalizator.Common.PrinterServer
     /// <summary>
     /// Prints documents for the print server: PDFs by starting an installed PDF reader with print
     /// arguments, XPS by adding a job straight to a print queue. Documents arrive as base64 and are
-    /// written to one fixed temporary file per format before printing.
+    /// written to a temporary file of their own before printing.
     /// </summary>
     public static class PrinterServerHelper
     {
@@ -38,10 +38,10 @@ namespace FENROREX.Fiskalizator.Common.PrinterServer
 
                 systemPrinters = (from printer in printQueuesOnLocalServer select printer.Name).ToList();
 
-                // Reading the default queue can throw when no default printer is set; that
-                // exception also ends in the empty list, even though the name is never used.
+                // Reading the default queue throws when no default printer is set; the name is
+                // never used, so that does not lose the list.
                 var server = new LocalPrintServer();
-                string defaultPrinter = server.DefaultPrintQueue.Name;
+                try { string defaultPrinter = server.DefaultPrintQueue.Name; } catch { }
 
                 return systemPrinters;
             }
@@ -102,8 +102,8 @@ namespace FENROREX.Fiskalizator.Common.PrinterServer
             foreach (string pdfBase64 in pdfsBase64)
             {
                 ErrorCode error = new ErrorCode();
-                // Every PDF is written to the same tmp.pdf, so a file can be deleted while the
-                // reader started for the previous one may still be reading it.
+                // Every PDF is written to a file of its own, so a reader still reading an earlier
+                // one keeps it.
                 PrinterServerSaveResult result = SavePdfFile(pdfBase64);
 
                 if (result.Error != String.Empty || result.Path == String.Empty)
@@ -168,15 +168,13 @@ namespace FENROREX.Fiskalizator.Common.PrinterServer
 
             if (result.Error != String.Empty || result.Path == String.Empty)
             {
-                errors.Errors.Add(new ErrorCode(903, result.Error));
+                error = new ErrorCode(903, result.Error);
             }
             else
             {
                 error = PrintPDF(result.Path, readerPath, printer, readerType);
             }
 
-            // On a save failure this adds a second entry, the default ErrorCode, which reports
-            // success.
             errors.Errors.Add(error);
 
             return errors;
@@ -348,8 +346,8 @@ namespace FENROREX.Fiskalizator.Common.PrinterServer
         }
 
         /// <summary>
-        /// Decodes base64 into tmp.pdf in the common app data directory. Any exception, including
-        /// bad base64, is returned in Error with an empty Path.
+        /// Decodes base64 into a new tmp*.pdf in the common app data directory, one file per job.
+        /// Any exception, including bad base64, is returned in Error with an empty Path.
         /// </summary>
         static PrinterServerSaveResult SavePdfFile(string pdfBase64)
         {
@@ -361,15 +359,18 @@ namespace FENROREX.Fiskalizator.Common.PrinterServer
             {
                 var printData = Convert.FromBase64String(pdfBase64);
 
-                pdfPath = Config.GetCommonAppDataDir() + Path.DirectorySeparatorChar + "tmp.pdf";
+                pdfPath = Config.GetCommonAppDataDir() + Path.DirectorySeparatorChar + "tmp" + Guid.NewGuid().ToString("N") + ".pdf";
 
-                if (File.Exists(pdfPath))
+                // Files of earlier jobs are removed once their reader has had a minute with them.
+                foreach (string old in Directory.GetFiles(Config.GetCommonAppDataDir(), "tmp*.pdf"))
                 {
-                    File.Delete(pdfPath);
+                    if (File.GetLastWriteTime(old) < DateTime.Now.AddMinutes(-1))
+                    {
+                        try { File.Delete(old); } catch (IOException) { }
+                    }
                 }
 
-                // CreateNew throws if the file still exists, for example when the delete failed
-                // because another process holds the file.
+                // CreateNew would throw on an existing file; the name is new for every job.
                 var fs = new FileStream(pdfPath, FileMode.CreateNew);
                 var bw = new BinaryWriter(fs);
                 bw.Write(printData, 0, printData.Length);
@@ -389,7 +390,7 @@ namespace FENROREX.Fiskalizator.Common.PrinterServer
         }
 
         /// <summary>
-        /// Same as SavePdfFile but writes tmp.xps.
+        /// Same as SavePdfFile but writes a new tmp*.xps.
         /// </summary>
         static PrinterServerSaveResult SaveXpsFile(string pdfBase64)
         {
@@ -401,11 +402,15 @@ namespace FENROREX.Fiskalizator.Common.PrinterServer
             {
                 var printData = Convert.FromBase64String(pdfBase64);
 
-                xpsPath = Config.GetCommonAppDataDir() + Path.DirectorySeparatorChar + "tmp.xps";
+                xpsPath = Config.GetCommonAppDataDir() + Path.DirectorySeparatorChar + "tmp" + Guid.NewGuid().ToString("N") + ".xps";
 
-                if (File.Exists(xpsPath))
+                // Files of earlier jobs are removed once their reader has had a minute with them.
+                foreach (string old in Directory.GetFiles(Config.GetCommonAppDataDir(), "tmp*.xps"))
                 {
-                    File.Delete(xpsPath);
+                    if (File.GetLastWriteTime(old) < DateTime.Now.AddMinutes(-1))
+                    {
+                        try { File.Delete(old); } catch (IOException) { }
+                    }
                 }
 
                 var fs = new FileStream(xpsPath, FileMode.CreateNew);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using FENROREX.Fiskalizator.Common.FiscalPrinters;
 
 namespace FENROREX.Fiskalizator.Common.Service
@@ -17,16 +18,15 @@ namespace FENROREX.Fiskalizator.Common.Service
         /// <summary>
         /// Tries the current culture, then with '.' replaced by ',', then with ',' replaced by '.'.
         /// This way "1.5" and "1,5" both parse whatever the locale. A null str throws from Replace.
+        /// Group separators are not accepted, so "1,5" is never read as 15.
         /// </summary>
         public static double ParseToDouble(string str, bool MustBePositive)
         {
             double retVal = 0;
 
-            // Note that under a culture that uses ',' as its group separator, "1,5" parses in the
-            // first attempt as 15.
-            if (!double.TryParse(str, out retVal)) // http://support.microsoft.com/kb/73339   (przy jezyku angielskim)
-                if (!double.TryParse(str.Replace('.', ','), out retVal))  // przy jezyku polskim
-                    if (!double.TryParse(str.Replace(',', '.'), out retVal))
+            if (!double.TryParse(str, NumberStyles.Float, CultureInfo.CurrentCulture, out retVal)) // http://support.microsoft.com/kb/73339   (przy jezyku angielskim)
+                if (!double.TryParse(str.Replace('.', ','), NumberStyles.Float, CultureInfo.CurrentCulture, out retVal))  // przy jezyku polskim
+                    if (!double.TryParse(str.Replace(',', '.'), NumberStyles.Float, CultureInfo.CurrentCulture, out retVal))
                         throw new Exception("myParse: Can't Parse double");
 
             // Zero counts as positive here.
@@ -41,9 +41,9 @@ namespace FENROREX.Fiskalizator.Common.Service
             decimal retVal = 0;
 
             // https://stackoverflow.com/questions/14919926/why-does-double-tryparse-return-false-when-its-handed-0-000074
-            if (!decimal.TryParse(str, out retVal)) // http://support.microsoft.com/kb/73339   (przy jezyku angielskim)
-                if (!decimal.TryParse(str.Replace('.', ','), out retVal))  // przy jezyku polskim
-                    if (!decimal.TryParse(str.Replace(',', '.'), out retVal))
+            if (!decimal.TryParse(str, NumberStyles.Float, CultureInfo.CurrentCulture, out retVal)) // http://support.microsoft.com/kb/73339   (przy jezyku angielskim)
+                if (!decimal.TryParse(str.Replace('.', ','), NumberStyles.Float, CultureInfo.CurrentCulture, out retVal))  // przy jezyku polskim
+                    if (!decimal.TryParse(str.Replace(',', '.'), NumberStyles.Float, CultureInfo.CurrentCulture, out retVal))
                         throw new Exception("myParse: Can't Parse decimal");
 
             if (MustBePositive &&

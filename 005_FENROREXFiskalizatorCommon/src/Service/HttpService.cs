@@ -40,8 +40,8 @@ namespace FENROREX.Fiskalizator.Common.Service
         }
 
         /// <summary>
-        /// Handles one request, then re-arms, so requests are dispatched one at a time. If Dispatch
-        /// throws, BeginGetContext is never called again and listening stops.
+        /// Handles one request, then re-arms, so requests are dispatched one at a time. A request
+        /// that throws is logged and listening goes on.
         /// </summary>
         public void ListenerCallback(IAsyncResult result)
         {
@@ -51,9 +51,17 @@ namespace FENROREX.Fiskalizator.Common.Service
             // stopped listener.
             if (!_listener.IsListening) return;
 
-            ctx = _listener.EndGetContext(result);
-            RequestsDispatcher.Dispatch(ctx);
-            _listener.BeginGetContext(ListenerCallback, _listener);
+            try
+            {
+                ctx = _listener.EndGetContext(result);
+                RequestsDispatcher.Dispatch(ctx);
+            }
+            catch (Exception ex)
+            {
+                EventLogger.Log.WriteError(ex.FullMessage());
+            }
+            if (_listener.IsListening)
+                _listener.BeginGetContext(ListenerCallback, _listener);
 
         }
     }

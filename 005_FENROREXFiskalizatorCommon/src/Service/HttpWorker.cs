@@ -28,13 +28,11 @@ namespace FENROREX.Fiskalizator.Common.Service
         public string _data;
         public static string HttpPost(string uri, string body, out bool result)
         {
-            uri = "";
             WebRequest req = WebRequest.Create(uri);
             req.ContentType = "text/html;  charset=utf-8";
             req.UseDefaultCredentials = true;
             req.Method = "POST";
 
-            body = "body";
             byte[] postBytes = Encoding.UTF8.GetBytes(body);
             Stream requestStream = null;
             req.ContentLength = postBytes.Length;
@@ -1058,6 +1056,9 @@ namespace FENROREX.Fiskalizator.Common.Service
                             continue;
                         string jsonResult = "Invoice data: " + element.ToString();
                         EventLogger.Log.Debug("Printing invoice. " + jsonResult);
+                        // Each print closes the printer, so the next one gets it anew.
+                        if (printer.DriverDisposed)
+                            printer = FiscalPrintersFactory.Instance.GetByPort(GetPortFromUrl(makePrintDocument.Printer));
                         var invoice = PrintInvoice(element);
                         if (!invoice.Success)
                             result.Errors.Add(invoice);
@@ -1171,8 +1172,10 @@ namespace FENROREX.Fiskalizator.Common.Service
             {
                 RequestsDispatcher.StopProcessing(2);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // The client still gets an answer; a failure to send it is not rethrown.
+                try { ReturnToBrowser(new ErrorCode(131, ex.FullMessage(), "")); } catch { }
                 RequestsDispatcher.StopProcessing(2);
             }
         }
@@ -1424,6 +1427,9 @@ namespace FENROREX.Fiskalizator.Common.Service
                             continue;
                         string jsonResult = "Receipt data: " + element.ToString();
                         EventLogger.Log.Debug("Printing receipt. " + jsonResult);
+                        // Each print closes the printer, so the next one gets it anew.
+                        if (printer.DriverDisposed)
+                            printer = FiscalPrintersFactory.Instance.GetByPort(GetPortFromUrl(makePrintDocument.Printer));
                         ErrorCode receipt = PrintReceipt(element);
                         if (!receipt.Success)
                             result.Errors.Add(receipt);

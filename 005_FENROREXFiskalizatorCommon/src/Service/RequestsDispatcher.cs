@@ -48,17 +48,26 @@ namespace FENROREX.Fiskalizator.Common.Service
         {
             // The id advances on every attempt, including ones rejected as busy.
             CurrentId++;
-            // Check and set are two separate mutex holds, so two callers can both see false and
-            // both claim the flag.
-            if ( Busy )
+            // Check and set are made under one hold of the mutex (which a thread may take again),
+            // so only one caller can claim the flag.
+            if ( busyMutex == null ) CreateMutex();
+            busyMutex.WaitOne();
+            try
             {
-                return false;
-            }
+                if ( Busy )
+                {
+                    return false;
+                }
 
-            // Stays true until StopProcessing runs; a request that never calls it blocks all later
-            // ones.
-            Busy = true;
-            return true;
+                // Stays true until StopProcessing runs; a request that never calls it blocks all
+                // later ones.
+                Busy = true;
+                return true;
+            }
+            finally
+            {
+                busyMutex.ReleaseMutex();
+            }
         }
 
         public static void StopProcessing(int reason)
@@ -103,10 +112,10 @@ namespace FENROREX.Fiskalizator.Common.Service
         {
             EventLogger.Log.Debug( "Request came" );
             EventLogger.Log.WriteInformation( "Request came" );
-            worker = new HttpWorker( ctx, true );
+            HttpWorker worker = new HttpWorker( ctx, true );
 
             EventLogger.Log.Debug( "Decoding request parameters..." );
-            result = worker.GetParameters();
+            ErrorCode result = worker.GetParameters();
 
             if ( !result.Success )
             {
@@ -116,9 +125,6 @@ namespace FENROREX.Fiskalizator.Common.Service
                 EventLogger.Log.WriteError(
                     "Request rejected: " + result.ErrorMessage + "(" + result.Code.ToString() + ")",
                     EventLogger.Log.PanelEventCodes.Default );
-                // Called even though StartProcessing was never reached here, which clears a flag
-                // that another running request may hold.
-                StopProcessing( 1 );
             }
             else if ( !Listening )
             {

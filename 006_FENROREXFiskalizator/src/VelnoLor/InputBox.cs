@@ -12,7 +12,7 @@ namespace VelnoLor
         /// </summary>
         public static DialogResult Show(string title, string promptText, ref string value)
         {
-            Form form = new Form();
+            using Form form = new Form();
             Label label = new Label();
             TextBox textBox = new TextBox();
             Button buttonOk = new Button();

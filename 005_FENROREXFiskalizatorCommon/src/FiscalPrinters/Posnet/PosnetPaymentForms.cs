@@ -26,8 +26,7 @@ namespace FENROREX.Fiskalizator.Common.FiscalPrinters.Posnet
         private const int CustomerAccount = 8;
 
         /// <summary>
-        /// Callers must not pass OnDelivery here, because ToInt would then call itself with the
-        /// same value and recurse until the stack overflows.
+        /// An on-delivery type of OnDelivery itself is printed as Other.
         /// </summary>
         public PosnetPaymentForms(PaymentType onDeliveryPaymentType)
         {
@@ -44,7 +43,7 @@ namespace FENROREX.Fiskalizator.Common.FiscalPrinters.Posnet
             // no cache to clear.
             var map = GetMap();
 
-            if (paymentType == PaymentType.OnDelivery)
+            if (paymentType == PaymentType.OnDelivery && _onDeliveryPaymentType != PaymentType.OnDelivery)
                 return ToInt(_onDeliveryPaymentType);
 
             if (!map.TryGetValue(paymentType, out var result))
@@ -89,7 +88,7 @@ namespace FENROREX.Fiskalizator.Common.FiscalPrinters.Posnet
 
                     // When OnDelivery stands in for Other, it prints the "zaPobraniem" label
                     // instead of the generic "rozne" one.
-                    if (onDelivery == PaymentType.Other)
+                    if (onDelivery == PaymentType.Other || onDelivery == PaymentType.OnDelivery)
                     {
                         return "zaPobraniem".TranslateKey();
                     }
@@ -122,14 +121,12 @@ namespace FENROREX.Fiskalizator.Common.FiscalPrinters.Posnet
                 {
                     var onDelivery = _onDeliveryPaymentType;
 
-                    if (onDelivery == PaymentType.Other)
+                    if (onDelivery == PaymentType.Other || onDelivery == PaymentType.OnDelivery)
                     {
                         return "zaPobraniem".TranslateKey();
                     }
 
-                    // This uses ToPaymentName, not ToPaymentInvoiceName, so a substitute such as
-                    // Cash or Card gives an empty invoice label.
-                    return ToPaymentName(onDelivery);
+                    return ToPaymentInvoiceName(onDelivery);
                 }
                 case PaymentType.Transfer:
                     return "przelew".TranslateKey();

@@ -74,8 +74,8 @@ namespace FENROREX.BridgeCommon.PanelApi
         }
 
         /// <summary>
-        /// Retries only when the call throws. After six failed attempts it returns null, and the
-        /// last exception is not rethrown.
+        /// Retries only when the call throws. After six failed attempts the last exception is
+        /// rethrown.
         /// </summary>
         private responseType GetResponse(applicationsPortTypeClient client, requestType request)
         {
@@ -97,6 +97,8 @@ namespace FENROREX.BridgeCommon.PanelApi
                 }
             } while (response == null && (progressiveAttempts <= 5));
 
+            if (response == null && exception != null)
+                throw exception;
             return response;
         }
 

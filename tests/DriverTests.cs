@@ -225,6 +225,23 @@ namespace Tests
         }
 
         [Fact]
+        public void InnovaInDummyModePrintsWithoutADeviceAndRefusesTheDrawer()
+        {
+            TestEnv.Journal();
+            PreSettings.AllowDummyPrintersPrinting = true;
+            try
+            {
+                var printer = Driver("Innova", "Profit");
+                Assert.NotNull(printer.PrintReceipt(Receipt()));
+                Assert.Equal(850, printer.OpenDrawer().Code);
+            }
+            finally
+            {
+                PreSettings.AllowDummyPrintersPrinting = false;
+            }
+        }
+
+        [Fact]
         public void InnovaReportsADrawerThatDidNotOpen()
         {
             TestEnv.Journal("LBDSPdrawer");

@@ -8,8 +8,8 @@ namespace FENROREX.Fiskalizator.Common.Service
     {
         /// <summary>
         /// Everything before the first '?' is dropped, so a full URL or a bare query both work.
-        /// Pairs without '=' are skipped; a duplicate key, even differing only in case, makes
-        /// ToDictionary throw.
+        /// Pairs without '=' are skipped and a value keeps any '=' after the first; a duplicate
+        /// key, even differing only in case, makes ToDictionary throw.
         /// </summary>
         public static Dictionary<string, string> ParseQueryString(this string queryString)
         {
@@ -18,7 +18,7 @@ namespace FENROREX.Fiskalizator.Common.Service
             var pairs = queryString.Split( '&' );
             var matches = from item in pairs
                 where item.Contains( "=" )
-                let parts = item.Split( '=' )
+                let parts = item.Split( new[] { '=' }, 2 )
                 let key = parts[0].Trim( '?', ' ' )
                 let val = parts[1].Trim()
                 select new

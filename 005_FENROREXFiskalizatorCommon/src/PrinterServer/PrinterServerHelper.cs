@@ -359,16 +359,7 @@ namespace FENROREX.Fiskalizator.Common.PrinterServer
             {
                 var printData = Convert.FromBase64String(pdfBase64);
 
-                pdfPath = Config.GetCommonAppDataDir() + Path.DirectorySeparatorChar + "tmp" + Guid.NewGuid().ToString("N") + ".pdf";
-
-                // Files of earlier jobs are removed once their reader has had a minute with them.
-                foreach (string old in Directory.GetFiles(Config.GetCommonAppDataDir(), "tmp*.pdf"))
-                {
-                    if (File.GetLastWriteTime(old) < DateTime.Now.AddMinutes(-1))
-                    {
-                        try { File.Delete(old); } catch (IOException) { }
-                    }
-                }
+                pdfPath = NewJobFile(".pdf");
 
                 // CreateNew would throw on an existing file; the name is new for every job.
                 var fs = new FileStream(pdfPath, FileMode.CreateNew);
@@ -390,6 +381,23 @@ namespace FENROREX.Fiskalizator.Common.PrinterServer
         }
 
         /// <summary>
+        /// A new tmp*-file path with the given extension in the common app data directory. Files of
+        /// earlier jobs with that extension are removed once their reader has had a minute with them.
+        /// </summary>
+        static string NewJobFile(string extension)
+        {
+            foreach (string old in Directory.GetFiles(Config.GetCommonAppDataDir(), "tmp*" + extension))
+            {
+                if (File.GetLastWriteTime(old) < DateTime.Now.AddMinutes(-1))
+                {
+                    try { File.Delete(old); } catch (IOException) { }
+                }
+            }
+
+            return Config.GetCommonAppDataDir() + Path.DirectorySeparatorChar + "tmp" + Guid.NewGuid().ToString("N") + extension;
+        }
+
+        /// <summary>
         /// Same as SavePdfFile but writes a new tmp*.xps.
         /// </summary>
         static PrinterServerSaveResult SaveXpsFile(string pdfBase64)
@@ -402,16 +410,7 @@ namespace FENROREX.Fiskalizator.Common.PrinterServer
             {
                 var printData = Convert.FromBase64String(pdfBase64);
 
-                xpsPath = Config.GetCommonAppDataDir() + Path.DirectorySeparatorChar + "tmp" + Guid.NewGuid().ToString("N") + ".xps";
-
-                // Files of earlier jobs are removed once their reader has had a minute with them.
-                foreach (string old in Directory.GetFiles(Config.GetCommonAppDataDir(), "tmp*.xps"))
-                {
-                    if (File.GetLastWriteTime(old) < DateTime.Now.AddMinutes(-1))
-                    {
-                        try { File.Delete(old); } catch (IOException) { }
-                    }
-                }
+                xpsPath = NewJobFile(".xps");
 
                 var fs = new FileStream(xpsPath, FileMode.CreateNew);
                 var bw = new BinaryWriter(fs);

@@ -48,20 +48,20 @@ namespace FENROREX.Fiskalizator.Common.Service
         {
             // The id advances on every attempt, including ones rejected as busy.
             CurrentId++;
-            // Check and set are made under one hold of the mutex (which a thread may take again),
-            // so only one caller can claim the flag.
+            // Check and set are made under one hold of the mutex, so only one caller can claim the
+            // flag.
             if ( busyMutex == null ) CreateMutex();
             busyMutex.WaitOne();
             try
             {
-                if ( Busy )
+                if ( busy )
                 {
                     return false;
                 }
 
                 // Stays true until StopProcessing runs; a request that never calls it blocks all
                 // later ones.
-                Busy = true;
+                busy = true;
                 return true;
             }
             finally
@@ -103,10 +103,6 @@ namespace FENROREX.Fiskalizator.Common.Service
         public static Stopwatch timer = new Stopwatch();
 
         public static int CurrentId;
-
-        public static HttpWorker worker;
-
-        private static ErrorCode result;
 
         public static void Dispatch(HttpListenerContext ctx)
         {
